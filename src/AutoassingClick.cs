@@ -1,0 +1,24 @@
+using BombIt;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AutoassingClick : MonoBehaviour
+{
+    private Character ch => Character.Instance;
+
+    void Start()
+    {
+        // Needs a Button on the same object. The branding screen hides only when the character
+        // accepts the tap.
+        this.GetComponent<Button>().onClick.AddListener(OnTap);
+    }
+
+    void OnTap()
+    {
+        if (ch.OnTap())
+        {
+            GUIManager.Instance.BrandingScreen.Hide();
+        }
+        
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+namespace BombIt
+{
+    /// <summary>
+    /// Camera preset asset; dumper fields are damping factors consumed elsewhere.
+    /// </summary>
+    [System.Serializable]
+    [CreateAssetMenu(fileName = "CameraConfig", menuName = "Camera/Config", order = 1)]
+    public class ModeConfig : ScriptableObject
+    {
+        public Vector3 positionOffset = Vector3.zero;
+        public Vector3 euler = Vector3.zero;
+        public float dumper = 1;
+        public float rotDumper = 1;
+        public float fov = 58;
+        public float fovDumper = 5;
+
+        /// <summary>
+        /// Changes this asset in place toward n and returns itself, so a shared asset keeps the
+        /// blended values.
+        /// </summary>
+        internal ModeConfig Lerp(ModeConfig n, float v)
+        {
+            positionOffset = Vector3.Lerp(positionOffset, n.positionOffset, v);
+            euler = Vector3.Lerp(euler, n.euler, v);
+            dumper = Mathf.Lerp(dumper, n.dumper, v);
+            rotDumper = Mathf.Lerp(rotDumper, n.rotDumper, v);
+            fov = Mathf.Lerp(fov, n.fov, v);
+            fovDumper = Mathf.Lerp(fovDumper, n.fovDumper, v);
+            return this;
+        }
+
+        public override string ToString()
+        {
+            return $"{positionOffset} {euler} {dumper} {rotDumper} {fov} {fovDumper}";
+        }
+    }
+}

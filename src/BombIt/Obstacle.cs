@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BombIt
+{
+    public class Obstacle : MonoBehaviour
+    {
+
+    }  
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using BombItCore.Data;
+
+/// <summary>
+/// Empty Start and Update hooks; the component has no behaviour of its own.
+/// </summary>
+public class DiamondSpawner : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+
+public class WorldGenerationSetConfig : ScriptableObject
+{
+    public List<WorldPars> Worlds = new List<WorldPars>();
+
+    internal void AddBlock(WorldTileBlock go)
+    {
+        // Names are matched with Contains, so an entry whose name includes the block's world name
+        // also counts this block.
+        var worldParams = Worlds.Find(f => f.WorldName.Contains(go.WorldName));
+
+        if (worldParams == null)
+        {
+            // A new entry starts with TilesCount 1, for this block.
+            Worlds.Add(new WorldPars(go));
+        }
+        else
+        {
+            worldParams.TilesCount += 1;
+        }
+    }
+}
+[Serializable]
+public class WorldPars
+{
+    public string WorldName = "World Name";
+    [Header("Predefined tiles")]
+    public int TilesCount;
+    
+    public WorldPars(WorldTileBlock go)
+    {
+        WorldName = go.WorldName;
+        TilesCount++;
+    }
+}
