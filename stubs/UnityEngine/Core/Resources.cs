@@ -1,0 +1,150 @@
+// Stand-in for UnityEngine.Resources and JsonUtility: ScriptableObject assets are created and
+// filled from <Resources folder>/<path>.json; prefabs and other assets are the ones the host
+// registered under a path. JsonUtility hands on to Newtonsoft.Json with Unity's field rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+
+        public float progress { get; internal set; }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed;
+
+        internal void Complete()
+        {
+            progress = 1f;
+            isDone = true;
+            completed?.Invoke(this);
+        }
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    public static class Resources
+    {
+        private static readonly Dictionary<string, Object> Registered = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
+
+        /// <summary>The folder of the JSON assets (not Unity API); by default Resources/ beside the program.</summary>
+        public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        /// <summary>Registers an asset (a prefab, a sprite) under a path, as the project's Resources folder holds it (host only).</summary>
+        public static void Register(string path, Object asset) => Registered[Key(path)] = asset;
+
+        internal static void ResetCache()
+        {
+            Registered.Clear();
+            Loaded.Clear();
+        }
+
+        private static string Key(string path) => path.Replace('\\', '/');
+
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var key = Key(path);
+            if (Registered.TryGetValue(key, out var asset) && systemTypeInstance.IsInstanceOfType(asset)) return asset;
+            if (Loaded.TryGetValue(key, out asset) && asset && systemTypeInstance.IsInstanceOfType(asset)) return asset;
+            var file = Path.Combine(Folder, key + ".json");
+            if (!typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) || systemTypeInstance.IsAbstract || !File.Exists(file))
+            {
+                return null;
+            }
+            asset = ScriptableObject.Create(systemTypeInstance, so =>
+            {
+                so.name = Path.GetFileName(key);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+            });
+            return Loaded[key] = asset;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var prefix = Key(path).TrimEnd('/') + "/";
+            return Registered.Where(r => r.Key.StartsWith(prefix)).Select(r => r.Value).OfType<T>().ToArray();
+        }
+
+        /// <summary>The asset is ready on the next frame.</summary>
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var request = new ResourceRequest { asset = Load(path, type) };
+            SceneManagement.SceneManager.Defer(request.Complete);
+            return request;
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+
+        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            SceneManagement.SceneManager.Defer(op.Complete);
+            return op;
+        }
+    }
+
+    public static class JsonUtility
+    {
+        /// <summary>Unity's rules: public fields and [SerializeField] fields, no properties, no object references.</summary>
+        private sealed class FieldsOnly : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                var fields = new List<MemberInfo>();
+                for (var t = objectType; t != null && t != typeof(object) && t != typeof(Object); t = t.BaseType)
+                {
+                    fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized &&
+                                    !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                }
+                return fields;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Readable = property.Writable = true;
+                return property;
+            }
+        }
+
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsOnly(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+        };
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+
+        public static string ToJson(object obj, bool prettyPrint) =>
+            JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+
+        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
+            JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
+    }
+}
