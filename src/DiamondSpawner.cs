@@ -1,5 +1,4 @@
 using UnityEngine;
-using BombItCore.Data;
 
 /// <summary>
 /// Empty Start and Update hooks; the component has no behaviour of its own.

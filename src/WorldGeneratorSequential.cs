@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using BombIt;
 using PathologicalGames;
-using SRF;
-using SRF.Service;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

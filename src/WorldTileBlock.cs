@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BombIt;
 using Pooling;
-using SRF;
 using UnityEngine;
 
 using Debug = UnityEngine.Debug;

@@ -78,7 +78,7 @@ namespace Abilities
 
             GeneratedReward = null;
 
-            BottomPanel.ActiveTab.UpdateInfo(useAnimation:false);
+            BottomPanel.ActiveTab.UpdateInfo(forceAction:false);
         }
 
         private void OnRewardedVideoWatched() //выдача подарка при подтверждении просмотра видео

@@ -72,7 +72,7 @@ namespace BombItCore
                     Pooling.PoolingExt.AutoPool<ParticleObject>(EffectrsRefference.Instance.CollectHard, this.transform.position);
                     break;
                 case EBonusType.Chest:
-                    PlayerControl.PlayerProfile.ChestCollected.Fire();
+                    PlayerControl.PlayerProfile.ChestCollected.Fire(true);
                     SFX.CollectChest();
                     Pooling.PoolingExt.AutoPool<ParticleObject>(EffectrsRefference.Instance.CollectChest, this.transform.position);
                     break;

@@ -4,6 +4,7 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using Utility;
+using BombIt;
 
 namespace BombItCore
 {

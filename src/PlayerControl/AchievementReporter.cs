@@ -7,7 +7,6 @@ using UniRx;
 using Utility;
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
-using BetterSerializers;
 using System;
 
 

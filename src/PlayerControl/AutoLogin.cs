@@ -1,6 +1,4 @@
 using System.Collections;
-using Facebook.Unity;
-using Game;
 using SignalsFramework;
 using UnityEngine;
 using VoxelBusters.NativePlugins;

@@ -5,8 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using Achievements;
-using BetterSerializers;
 using BombIt;
 using DarkTonic.MasterAudio;
 using SignalsFramework;

@@ -14,7 +14,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utility.Files;
 using UniRx;
 
 namespace UI

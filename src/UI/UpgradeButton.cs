@@ -3,7 +3,6 @@ using Abilities;
 using Admob;
 using EditorExtensions.Attributes;
 using RuntimeSettings;
-using SpilGames.Unity.Ads;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -40,8 +40,8 @@ namespace UI.Skins
         public void Select()
         {
             _selected = true;
-            // The random skin's id is stored and randomizing is requested from the profile.
-            PlayerProfile.ChangeSkinTo(_randomSkinData.Id, startRandomize: true);
+            // The random skin's id is stored and the skin change is signalled.
+            PlayerProfile.ChangeSkinTo(_randomSkinData.Id, sendSignal: true);
             _selectedRoot.SetActive(true);
         }
 

@@ -1,5 +1,6 @@
 using EditorExtensions.Attributes;
 using Skins;
+using Pooling;
 using System.Collections.Generic;
 using TMPro;
 using UniRx;

@@ -31,6 +31,19 @@ namespace UnityEngine
         }
     }
 
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message)
+        {
+        }
+    }
+
+    /// <summary>A text file of the Resources folder (here: the JSON file at the asset's path).</summary>
+    public class TextAsset : Object
+    {
+        public string text { get; internal set; }
+    }
+
     public class ResourceRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
@@ -65,6 +78,10 @@ namespace UnityEngine
             if (Registered.TryGetValue(key, out var asset) && systemTypeInstance.IsInstanceOfType(asset)) return asset;
             if (Loaded.TryGetValue(key, out asset) && asset && systemTypeInstance.IsInstanceOfType(asset)) return asset;
             var file = Path.Combine(Folder, key + ".json");
+            if (systemTypeInstance == typeof(TextAsset) && File.Exists(file))
+            {
+                return Loaded[key] = new TextAsset { name = Path.GetFileName(key), text = File.ReadAllText(file) };
+            }
             if (!typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) || systemTypeInstance.IsAbstract || !File.Exists(file))
             {
                 return null;
@@ -105,7 +122,34 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        /// <summary>Unity's rules: public fields and [SerializeField] fields, no properties, no object references.</summary>
+        /// <summary>
+        /// An asset reference in a JSON asset: a Resources path string, loaded with Resources.Load,
+        /// or, for a ScriptableObject, the object's own fields inline (a sub-asset).
+        /// </summary>
+        private sealed class AssetReference : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                switch (reader.TokenType)
+                {
+                    case JsonToken.String:
+                        return Resources.Load((string)reader.Value, objectType);
+                    case JsonToken.StartObject when typeof(ScriptableObject).IsAssignableFrom(objectType):
+                        var json = Newtonsoft.Json.Linq.JObject.Load(reader).ToString();
+                        return ScriptableObject.Create(objectType, so => FromJsonOverwrite(json, so));
+                    default:
+                        reader.Skip();
+                        return null;
+                }
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
+                writer.WriteValue(value is Object o && o ? o.name : null);
+        }
+
+        /// <summary>Unity's rules: public fields and [SerializeField] fields, no properties.</summary>
         private sealed class FieldsOnly : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
@@ -115,9 +159,20 @@ namespace UnityEngine
                 {
                     fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized &&
-                                    !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                                    !typeof(Delegate).IsAssignableFrom(f.FieldType)));
                 }
                 return fields;
+            }
+
+            /// <summary>Unity builds serialized objects without calling a constructor that takes arguments.</summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                var contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                {
+                    contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                }
+                return contract;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
@@ -131,6 +186,7 @@ namespace UnityEngine
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
             ContractResolver = new FieldsOnly(),
+            Converters = { new AssetReference() },
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
         };

@@ -1,0 +1,8 @@
+namespace Gifts
+{
+    public enum RewardType
+    {
+        SoftCurrency,
+        HardCurrency,
+    }
+}

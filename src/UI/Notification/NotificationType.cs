@@ -1,0 +1,14 @@
+namespace UI
+{
+    /// <summary>
+    /// What a NotificationController's badge follows.
+    /// </summary>
+    public enum NotificationType
+    {
+        Ability,
+        Gift,
+        Skins,
+        Shop,
+        MiniGame
+    }
+}

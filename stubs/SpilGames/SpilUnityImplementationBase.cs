@@ -1,0 +1,165 @@
+// Stand-in for the ad, analytics and backend SDK (SpilGames): rewarded videos and banners as
+// state, tracked events kept and printed, server time from the machine's clock, remote config
+// holding what a test put in it, the privacy-policy answer from the host, a kept user id.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SpilGames.Unity.Base.SDK;
+using UnityEngine;
+
+namespace SpilGames.Unity.Base.Implementations
+{
+    public class SpilUnityImplementationBase
+    {
+        private const string UserIdKey = "SpilUserId";
+
+        private readonly Dictionary<string, string> _remoteConfig = new Dictionary<string, string>();
+        private bool _videoLoaded;
+        private bool _videoAvailable = true;
+
+        public event Action<enumAdType> OnAdAvailable;
+        public event Action<enumAdType> OnAdNotAvailable;
+        public event Action<SpilAdFinishedResponse> OnAdFinished;
+        public event Action<long> OnServerTimeRequestSuccess;
+        public event Action<SpilErrorMessage> OnServerTimeRequestFailed;
+        public event Action OnFirebaseRemoteConfigUpdated;
+        public event Action<bool> OnPrivacyPolicyStatus;
+
+        // Host/test-facing: every event sent through Track, with its parameters.
+        public List<TrackedEvent> TrackedEvents { get; } = new List<TrackedEvent>();
+
+        // Host/test-facing: the reason a played video ends with, "close" (watched) or "dismiss".
+        public string VideoFinishReason { get; set; } = "close";
+
+        // Host/test-facing: whether the ad network has videos; switching it off drops a loaded one.
+        public bool VideoAvailable
+        {
+            get => _videoAvailable;
+            set
+            {
+                _videoAvailable = value;
+                if (!value && _videoLoaded)
+                {
+                    _videoLoaded = false;
+                    OnAdNotAvailable?.Invoke(enumAdType.RewardVideo);
+                }
+            }
+        }
+
+        // Host/test-facing state.
+        public bool BannerRequested { get; private set; }
+        public bool BannerShown { get; private set; }
+        public bool PrivacyPolicySettingsShown { get; private set; }
+        public int FirebaseRemoteConfigRequests { get; private set; }
+
+        public void RequestRewardVideo()
+        {
+            _videoLoaded = _videoAvailable;
+            if (_videoLoaded)
+            {
+                OnAdAvailable?.Invoke(enumAdType.RewardVideo);
+            }
+            else
+            {
+                OnAdNotAvailable?.Invoke(enumAdType.RewardVideo);
+            }
+        }
+
+        public void PlayVideo()
+        {
+            if (!_videoLoaded)
+            {
+                OnAdNotAvailable?.Invoke(enumAdType.RewardVideo);
+                return;
+            }
+            _videoLoaded = false;
+            Debug.Log("[Spil] rewarded video played: " + VideoFinishReason);
+            OnAdFinished?.Invoke(new SpilAdFinishedResponse { type = "rewardVideo", network = "stand-in", reason = VideoFinishReason });
+        }
+
+        public void RequestBannerAd()
+        {
+            BannerRequested = true;
+            OnAdAvailable?.Invoke(enumAdType.Banner);
+        }
+
+        public void ShowBannerAd()
+        {
+            BannerShown = true;
+        }
+
+        public void HideBannerAd()
+        {
+            BannerShown = false;
+        }
+
+        public void RequestServerTime()
+        {
+            if (!NPBinding.NetworkConnectivity.IsConnected)
+            {
+                OnServerTimeRequestFailed?.Invoke(new SpilErrorMessage { id = 1, name = "ServerTimeRequestError", message = "No internet connection" });
+                return;
+            }
+            OnServerTimeRequestSuccess?.Invoke(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+        }
+
+        public void RequestFirebaseRemoteConfig(long cacheExpiration)
+        {
+            FirebaseRemoteConfigRequests++;
+            OnFirebaseRemoteConfigUpdated?.Invoke();
+        }
+
+        public string GetFirebaseRemoteConfigValue(string key)
+        {
+            return _remoteConfig.TryGetValue(key, out var value) ? value : null;
+        }
+
+        // Test-facing: puts a value into the remote config.
+        public void SetFirebaseRemoteConfigValue(string key, string value)
+        {
+            _remoteConfig[key] = value;
+        }
+
+        public void ShowPrivacyPolicySettings()
+        {
+            PrivacyPolicySettingsShown = true;
+            Debug.Log("[Spil] privacy policy settings shown");
+        }
+
+        // Host/test-facing: the player's answer to the privacy policy.
+        public void AnswerPrivacyPolicy(bool accepted)
+        {
+            PrivacyPolicySettingsShown = false;
+            OnPrivacyPolicyStatus?.Invoke(accepted);
+        }
+
+        public string GetSpilUserId()
+        {
+            if (!PlayerPrefs.HasKey(UserIdKey))
+            {
+                PlayerPrefs.SetString(UserIdKey, Guid.NewGuid().ToString());
+                PlayerPrefs.Save();
+            }
+            return PlayerPrefs.GetString(UserIdKey);
+        }
+
+        public void SendCustomEvent(string eventName, Dictionary<string, object> parameters)
+        {
+            TrackedEvents.Add(new TrackedEvent(eventName, parameters));
+            Debug.Log("[Spil] track " + eventName + (parameters.Count == 0 ? "" : " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value))));
+        }
+
+        public class TrackedEvent
+        {
+            public TrackedEvent(string name, Dictionary<string, object> parameters)
+            {
+                Name = name;
+                Parameters = parameters;
+            }
+
+            public string Name { get; }
+
+            public Dictionary<string, object> Parameters { get; }
+        }
+    }
+}
