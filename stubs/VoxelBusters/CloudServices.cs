@@ -47,10 +47,9 @@ namespace VoxelBusters.NativePlugins
 
         public double GetDouble(string key) { return _values.TryGetValue(key, out var v) && v is double d ? d : 0d; }
 
-        // The values already live in the store; syncing only reports them.
+        // The values already live in the store; nothing is left to send.
         public void Synchronise()
         {
-            Debug.Log("[Cloud] synchronised " + _values.Count + " values");
         }
     }
 }

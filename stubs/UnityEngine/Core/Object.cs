@@ -90,6 +90,8 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
 
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Find(type, includeInactive).ToArray();
+
         /// <summary>Live scene objects of a type: active ones only, as Unity's FindObjectsOfType.</summary>
         internal static IEnumerable<Object> Find(Type type, bool includeInactive)
         {

@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using BombIt;
+using DoozyUI;
+using PlayerControl;
+using SpilGames.Unity;
+using TheNextFlow.UnityPlugins;
+using UnityEngine;
+using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// The player's side of the host: typed commands become touches, waits, focus changes and
+    /// device states. A touch reaches a button only when it is shown and interactable and nothing
+    /// drawn above it (a full-screen blocker, say) takes the touch first.
+    /// </summary>
+    public static class Commands
+    {
+        public static TextWriter Out = Console.Out;
+
+        public const string Help = "tap | click NAME [N] | wait SECONDS | focus on|off | online on|off | accept | refuse | " +
+                                   "dialog yes|no | video close|dismiss|on|off | buttons | state | quit";
+
+        /// <summary>Runs one command line; false when the line asks to quit.</summary>
+        public static bool Run(string line)
+        {
+            var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            var arg = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    Engine.RunFor(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return true;
+                case "tap":
+                    Report("tap", Press(GUIManager.Instance?.TapZone.GetComponent<Selectable>()));
+                    break;
+                case "click":
+                    Report(line, Press(Find(arg, words.Length > 2 ? int.Parse(words[2]) : 1)));
+                    break;
+                case "focus":
+                    Engine.SetFocus(arg == "on");
+                    break;
+                case "online":
+                    NetworkConnectivity.SetConnected(arg == "on");
+                    break;
+                case "accept":
+                case "refuse":
+                    Spil.Instance.AnswerPrivacyPolicy(words[0] == "accept");
+                    break;
+                case "dialog":
+                    MobileNativePopups.Answer(arg == "yes");
+                    break;
+                case "video":
+                    if (arg == "on" || arg == "off") Spil.Instance.VideoAvailable = arg == "on";
+                    else Spil.Instance.VideoFinishReason = arg;
+                    break;
+                case "buttons":
+                    Out.WriteLine("buttons: " + string.Join(" ", Clickable().Select(s => s.name)));
+                    return true;
+                case "state":
+                    PrintState();
+                    return true;
+                default:
+                    Out.WriteLine("unknown command; commands: " + Help);
+                    return true;
+            }
+            Engine.Frame();
+            return true;
+        }
+
+        private static void Report(string what, string result)
+        {
+            if (result != null) Out.WriteLine(what + ": " + result);
+        }
+
+        private static IEnumerable<Selectable> Clickable() =>
+            Object.FindObjectsOfType<Selectable>().Where(s => s.IsInteractable() && Touchable(s) == null).OrderBy(DrawOrderOf);
+
+        private static Selectable Find(string name, int nth) =>
+            Object.FindObjectsOfType<Selectable>().Where(s => s.name == name).OrderBy(DrawOrderOf).Skip(nth - 1).FirstOrDefault();
+
+        /// <summary>Touches the middle of the button; null when it took the touch, else why not.</summary>
+        public static string Press(Selectable target)
+        {
+            var why = Touchable(target);
+            if (why != null) return why;
+            var pressed = target is Toggle toggle ? toggle.Press() : ((Button)target).Press();
+            return pressed ? null : "not interactable";
+        }
+
+        /// <summary>Whether a touch can reach the button: it is on the screen and nothing above covers it.</summary>
+        private static string Touchable(Selectable target)
+        {
+            if (target == null) return "no such button is shown";
+            var point = (Vector2)target.transform.TransformPoint(((RectTransform)target.transform).rect.center);
+            if (point.x < 0 || point.y < 0 || point.x > Screen.width || point.y > Screen.height) return "off the screen";
+            var order = DrawOrder();
+            var index = order.IndexOf(target.targetGraphic ?? target.GetComponent<Graphic>());
+            var blocker = order.Skip(index + 1).FirstOrDefault(g => !g.transform.IsChildOf(target.transform) && TakesTouch(g, point));
+            return blocker == null ? null : "covered by " + blocker.name;
+        }
+
+        /// <summary>A full-screen graphic that raycasts takes a touch anywhere its filters let it.</summary>
+        private static bool TakesTouch(Graphic g, Vector2 point)
+        {
+            if (!g.raycastTarget || !g.isActiveAndEnabled) return false;
+            if (g.GetComponentsInParent<CanvasGroup>().Any(group => !group.blocksRaycasts)) return false;
+            var corners = new Vector3[4];
+            g.rectTransform.GetWorldCorners(corners);
+            if (corners[0].x > 0 || corners[0].y > 0 || corners[2].x < Screen.width || corners[2].y < Screen.height) return false;
+            return (!(g is Image image) || image.IsRaycastLocationValid(point, null)) &&
+                   g.GetComponents<ICanvasRaycastFilter>().All(f => ReferenceEquals(f, g) || f.IsRaycastLocationValid(point, null));
+        }
+
+        private static int DrawOrderOf(Selectable s)
+        {
+            var index = DrawOrder().IndexOf(s.targetGraphic ?? s.GetComponent<Graphic>());
+            return index < 0 ? int.MaxValue : index;
+        }
+
+        /// <summary>Shown graphics from back to front: by canvas sorting order, then hierarchy order.</summary>
+        private static List<Graphic> DrawOrder()
+        {
+            var order = new List<(int sorting, int sequence, Graphic graphic)>();
+            var roots = Object.FindObjectsOfType<Canvas>().Where(c => c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null);
+            foreach (var canvas in roots.OrderBy(c => c.sortingOrder).ThenBy(c => c.GetInstanceID()))
+            {
+                Walk(canvas.transform, canvas.sortingOrder, order);
+            }
+            return order.OrderBy(o => o.sorting).ThenBy(o => o.sequence).Select(o => o.graphic).ToList();
+        }
+
+        private static void Walk(Transform t, int sorting, List<(int, int, Graphic)> order)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            var canvas = t.GetComponent<Canvas>();
+            if (canvas != null && canvas.enabled) sorting = Math.Max(sorting, canvas.sortingOrder);
+            foreach (var g in t.GetComponents<Graphic>()) order.Add((sorting, order.Count, g));
+            foreach (Transform child in t) Walk(child, sorting, order);
+        }
+
+        private static void PrintState()
+        {
+            if (!PlayerProfile.IsReady && GUIManager.Instance == null)
+            {
+                Out.WriteLine("state: splash (waiting for the privacy policy)");
+                return;
+            }
+            Out.WriteLine($"profile: soft={PlayerProfile.SoftCurrency} hard={PlayerProfile.HardCurrency} best={PlayerProfile.HighScore} " +
+                          $"total={PlayerProfile.TotalDistance} level={PlayerProfile.CurrentLevel} launches={PlayerProfile.LaunchCount} " +
+                          $"speed={PlayerProfile.GetUpgradeLevel("speed")} bouncing={PlayerProfile.GetUpgradeLevel("bouncing")} " +
+                          $"skin={PlayerProfile.CurrentSkin} skins={PlayerProfile.UnlockedSkinCount} tutorialDone={PlayerProfile.TutorialCompleted} " +
+                          $"noAds={PlayerProfile.HasNoAds} vip={PlayerProfile.HasSubscription}");
+            var character = Character.Instance;
+            if (character != null)
+            {
+                Out.WriteLine($"character: state={character.State} distance={character.DistanceReached:0.0} bombs={character.remainingTap} " +
+                              $"tutorial={Tutorial.TutorialManager.Instance?.Running == true} paused={TimeManagement.CustomTime.LocalTimeScale <= 0}");
+            }
+            var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
+            var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
+            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups)));
+        }
+    }
+}
