@@ -36,6 +36,8 @@ namespace Host
             SceneManager.Register(1, "Game", BuildGame);
             SceneManager.Register(2, "Environment", BuildEnvironment);
             Engine.Boot();
+            // The first frame: the splash is up and waits for the privacy policy.
+            Engine.Frame();
         }
 
         private static GameObject Prefab(string path, GameObject go)

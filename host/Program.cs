@@ -18,7 +18,6 @@ namespace Host
             Console.WriteLine("save folder: " + dataPath);
             Console.WriteLine("commands: " + Commands.Help);
             GameSetup.Start(dataPath);
-            Engine.Frame();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
