@@ -238,6 +238,8 @@ namespace Host
             var sound = Ui("Sound", p);
             sound.Add<Image>();
             var toggle = sound.Add<Toggle>();
+            // The scene's toggle starts on (sound on); Start sets it from the profile, which applies a saved mute.
+            toggle.isOn = true;
             UnityEventTools.AddVoidPersistentListener(toggle.onValueChanged, settings.OnMuteSoundBtn);
             Button("RateUs", p, settings.OnRateUsBtn);
             Button("TermsOfUse", p, settings.OnTermsOfUseBtn);
