@@ -204,8 +204,11 @@ namespace Host
                 .Set("noAdsButtonOffset", Hidden - 100).Set("noAdsAndSubscriptionOffset", Hidden - 200).Set("noAdsAndSubscriptionDefault", Hidden)
                 .Set("disabledButtonList", disabled)
                 .Set("_optimizePanel", Optimize(go, PanelType.Shop, shadow.GetComponent<Image>())
-                    .Set("_vipButton_Shop", subscription.gameObject).Set("_noAdsButton_Shop", noAds.gameObject));
+                    .Set("_vipButton_Shop", subscription.gameObject).Set("_noAdsButton_Shop", noAds.gameObject)
+                    .Set("_objectListToDisable", new List<GameObject> { panel.gameObject }));
             panel.Set("targetPosY", 0f);
+            // The shop's content starts switched off; OptimizePanel switches it on while the shop shows.
+            panel.gameObject.SetActive(false);
             return shop;
         }
 
