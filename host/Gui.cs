@@ -204,8 +204,11 @@ namespace Host
                 .Set("noAdsButtonOffset", Hidden - 100).Set("noAdsAndSubscriptionOffset", Hidden - 200).Set("noAdsAndSubscriptionDefault", Hidden)
                 .Set("disabledButtonList", disabled)
                 .Set("_optimizePanel", Optimize(go, PanelType.Shop, shadow.GetComponent<Image>())
-                    .Set("_vipButton_Shop", subscription.gameObject).Set("_noAdsButton_Shop", noAds.gameObject));
+                    .Set("_vipButton_Shop", subscription.gameObject).Set("_noAdsButton_Shop", noAds.gameObject)
+                    .Set("_objectListToDisable", new List<GameObject> { panel.gameObject }));
             panel.Set("targetPosY", 0f);
+            // The shop's content starts switched off; OptimizePanel switches it on while the shop shows.
+            panel.gameObject.SetActive(false);
             return shop;
         }
 
@@ -238,6 +241,8 @@ namespace Host
             var sound = Ui("Sound", p);
             sound.Add<Image>();
             var toggle = sound.Add<Toggle>();
+            // The scene's toggle starts on (sound on); Start sets it from the profile, which applies a saved mute.
+            toggle.isOn = true;
             UnityEventTools.AddVoidPersistentListener(toggle.onValueChanged, settings.OnMuteSoundBtn);
             Button("RateUs", p, settings.OnRateUsBtn);
             Button("TermsOfUse", p, settings.OnTermsOfUseBtn);
