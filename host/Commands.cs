@@ -150,7 +150,7 @@ namespace Host
 
         private static void PrintState()
         {
-            if (!PlayerProfile.IsReady && GUIManager.Instance == null)
+            if (GUIManager.Instance == null)
             {
                 Out.WriteLine("state: splash (waiting for the privacy policy)");
                 return;

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -32,7 +34,42 @@ namespace Tests
         }
 
         /// <summary>Starts the player on the splash scene (the save folder is kept between starts).</summary>
-        protected void Start() => GameSetup.Start(SaveFolder);
+        protected void Start()
+        {
+            ResetStatics();
+            GameSetup.Start(SaveFolder);
+        }
+
+        /// <summary>The game's static fields as a fresh start of the app has them.</summary>
+        private static readonly Dictionary<FieldInfo, object> FreshStatics = TakeStatics();
+
+        private static Dictionary<FieldInfo, object> TakeStatics()
+        {
+            var statics = new Dictionary<FieldInfo, object>();
+            foreach (var type in typeof(GUIManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral))
+                {
+                    statics[field] = field.GetValue(null);
+                }
+            }
+            return statics;
+        }
+
+        /// <summary>One process runs every test, so each start puts the statics back and empties the static collections.</summary>
+        private static void ResetStatics()
+        {
+            foreach (var (field, value) in FreshStatics)
+            {
+                if (!field.IsInitOnly) field.SetValue(null, value);
+                var current = field.GetValue(null);
+                if (current != null && !(current is Array) && current.GetType().Namespace?.StartsWith("System.Collections") == true)
+                {
+                    current.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(current, null);
+                }
+            }
+        }
 
         /// <summary>Starts the player and accepts the privacy policy, as on a first start.</summary>
         protected void StartGame()
