@@ -102,15 +102,16 @@ namespace Pooling
                 FreeElements.Add(new List<Component>());
             }
 
-            // Copies destroyed with their scene are dropped.
+            // The copy returned first is taken first, so a rebuilt list gets its copies back in
+            // order. Copies destroyed with their scene are dropped.
             var free = FreeElements[poolRef];
             while (free.Count > 0)
             {
-                var last = free[free.Count - 1];
-                free.RemoveAt(free.Count - 1);
-                if (last != null)
+                var first = free[0];
+                free.RemoveAt(0);
+                if (first != null)
                 {
-                    return (T)last;
+                    return (T)first;
                 }
             }
 

@@ -6,7 +6,8 @@ namespace Skins
     /// <summary>
     /// A skin, listed in the skin settings. Its unlock value and type are read through those
     /// settings (so remote config can change them), except for the randomizer, which has no
-    /// entries there. Icon and preview are art loaded by their Resources paths.
+    /// entries there. Icon and preview are art loaded by their Resources paths; the randomizer
+    /// has no preview.
     /// </summary>
     public class Skin : ScriptableObject
     {
@@ -27,7 +28,7 @@ namespace Skins
         public SkinUnlockType LocalUnlockType => _localUnlockType;
 
         public Sprite UnlockedIcon => Resources.Load<Sprite>(_iconPath);
-        public GameObject PreviewPrefab => Resources.Load<GameObject>(_previewPath);
+        public GameObject PreviewPrefab => _previewPath == null ? null : Resources.Load<GameObject>(_previewPath);
 
         /// <summary>Distance in meters or price in gems, as UnlockType says.</summary>
         public long ValueToUnlock =>

@@ -83,7 +83,7 @@ namespace UI.Skins
 
             transform.SetAsLastSibling();
 
-            BombIt.Character.SetReskin(true);
+            BombIt.Character.Reskin(true);
         }
 
         /// <summary>
