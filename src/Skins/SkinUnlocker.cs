@@ -31,7 +31,11 @@ namespace Skins
         /// </summary>
         private static readonly Dictionary<string, Skin> _lockedSkins = new Dictionary<string, Skin>();
 
-        public static IEnumerable<Skin> LockedSkins => _lockedSkins.Values;
+        /// <summary>
+        /// Every skin the profile has not unlocked yet, of any unlock type; the locked set above
+        /// holds only the skins reached by distance.
+        /// </summary>
+        public static IEnumerable<Skin> LockedSkins => SkinLookup.AllSkins.FindAll(skin => !PlayerProfile.HasUnlockedSkin(skin.Id));
 
         private void Awake()
         {
