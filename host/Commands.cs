@@ -41,7 +41,8 @@ namespace Host
                     Engine.RunFor(float.Parse(arg, CultureInfo.InvariantCulture));
                     return true;
                 case "tap":
-                    Report("tap", Press(GUIManager.Instance?.TapZone.GetComponent<Selectable>()));
+                    // While the daily mini-game is up, its own tap zone takes the touch.
+                    Report("tap", Press(Find("DropBall", 1) ?? GUIManager.Instance?.TapZone.GetComponent<Selectable>()));
                     break;
                 case "click":
                     Report(line, Press(Find(arg, words.Length > 2 ? int.Parse(words[2]) : 1)));
