@@ -286,13 +286,17 @@ namespace Host
             newSkin.Set("_skinPreview", Image("SkinIcon", panel.transform)).Set("_unlockText", Text("UnlockText", panel.transform));
 
             var daily = Popup<DailyRewardPopUp>("DailyRewardPopUp", parent, out panel);
+            var claimWithVideo = Button("ClaimWithVideo", panel.transform);
+            claimWithVideo.gameObject.Add<VideoAvailabilityChecker>().Set("_button", claimWithVideo);
             daily.Set("_rewardValueText", Text("Reward", panel.transform)).Set("_rewardMultipliedText", Text("RewardMultiplied", panel.transform))
                 .Set("_adsMultiplierText", Text("Multiplier", panel.transform))
-                .Set("_claimBtn", Button("Claim", panel.transform)).Set("_claimWithAdsBtn", Button("ClaimWithVideo", panel.transform));
+                .Set("_claimBtn", Button("Claim", panel.transform)).Set("_claimWithAdsBtn", claimWithVideo);
 
             var time = Popup<DailyRewardTimePopUp>("DailyRewardTimePopUp", parent, out panel);
+            var getItNow = Button("GetItNow", panel.transform);
+            getItNow.gameObject.Add<VideoAvailabilityChecker>().Set("_button", getItNow);
             time.Set("_timeText", Text("TimeLeft", panel.transform))
-                .Set("_backBtn", Button("Back", panel.transform)).Set("_getItNowBtn", Button("GetItNow", panel.transform));
+                .Set("_backBtn", Button("Back", panel.transform)).Set("_getItNowBtn", getItNow);
 
             var noInternet = Popup<NoInternetConnectionPopUp>("NoInternetPopUp", parent, out panel);
             Button("CloseNoInternet", panel.transform, noInternet.Hide_);
