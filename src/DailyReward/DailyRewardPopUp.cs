@@ -104,6 +104,12 @@ namespace DailyReward
 
         private void OnRewardedVideoWatched()
         {
+            // A request skipped earlier leaves its subscription behind; only a pending request
+            // is paid, and only once.
+            if (!_requestingAds)
+            {
+                return;
+            }
             // The manager re-requests server time before paying, so the coins arrive after that
             // response, not right here.
             DailyRewardManager.ClaimRewardWithAds.Fire();
