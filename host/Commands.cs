@@ -150,7 +150,7 @@ namespace Host
 
         private static void PrintState()
         {
-            if (!PlayerProfile.IsReady && GUIManager.Instance == null)
+            if (GUIManager.Instance == null)
             {
                 Out.WriteLine("state: splash (waiting for the privacy policy)");
                 return;
@@ -169,6 +169,10 @@ namespace Host
             var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
             var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
             Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups)));
+            var bar = GUIManager.Instance.HeaderScreen.ProgressBar;
+            string PointerText(string name) => bar.Get(name) is Component p && p.gameObject.activeSelf ? ((TMPro.TMP_Text)p.Get("textObject")).text : "hidden";
+            Out.WriteLine($"progress: fill={((Image)bar.Get("image")).fillAmount:0.00} current={PointerText("currentPointer")} best={PointerText("bestPointer")} max={bar.MaxValue}");
+            Out.WriteLine("badges: " + string.Join(" ", Object.FindObjectsOfType<UI.Notification.NotificationSign>().Select(s => s.transform.parent.name)));
         }
     }
 }

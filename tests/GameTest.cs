@@ -32,7 +32,12 @@ namespace Tests
         }
 
         /// <summary>Starts the player on the splash scene (the save folder is kept between starts).</summary>
-        protected void Start() => GameSetup.Start(SaveFolder);
+        protected void Start()
+        {
+            GameSetup.Start(SaveFolder);
+            // The first frame, as the host program runs it: the splash listens for the answer from then on.
+            Engine.Frame();
+        }
 
         /// <summary>Starts the player and accepts the privacy policy, as on a first start.</summary>
         protected void StartGame()
