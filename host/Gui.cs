@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Abilities;
 using Admob;
 using BombItCore;
+using ColorTower;
 using DailyReward;
 using DoozyUI;
 using Integration;
@@ -41,6 +42,7 @@ namespace Host
         {
             var shadowImage = Ui("Shadow", screen).AddComponent<Image>();
             shadowImage.raycastTarget = false;
+            shadowImage.color = new Color(0, 0, 0, 0);
             var shadow = shadowImage.gameObject.Add<ShadowBG>().Set("fadeInDuration", 0.25f).Set("fadeOutDuration", 0.25f).Set("fadeInValue", 0.6f);
             var panelGo = Ui("Panel", screen);
             var panel = panelGo.Add<PanelBG>().Set("_rt", (RectTransform)panelGo.transform).Set("sourcePosY", Hidden);
@@ -97,6 +99,7 @@ namespace Host
             BuildPopups(canvas.transform);
             BuildMiniGame(canvas.transform);
             BuildSkinPreview();
+            BuildParametersTest(canvas.transform);
             return new GuiRefs { TutorialRefs = BuildTutorialUi(canvas.transform, tabs) };
         }
 
@@ -115,6 +118,8 @@ namespace Host
             var bar = barGo.Add<ProgressBar>().Set("image", fill).Set("rectTransform", (RectTransform)barGo.transform)
                 .Set("currentPointer", current).Set("bestPointer", best)
                 .Set("minValueText", Text("MinValue", barGo.transform)).Set("maxValueText", Text("MaxValue", barGo.transform));
+            // On screens taller than 9:16 the bar moves down, clear of the notch.
+            barGo.Add<AspectCurveChanger>().Set("aspectConfig", AnimationCurve.Linear(0.46f, -80f, 0.5625f, 0f)).currentMode = AspectCurveChanger.Mode.AnchoredPosY;
             manager.HeaderScreen = header.Add<HeaderScreen>().Set("_root", root).Set("_progressBar", bar);
             Currency("SoftCurrency", root.transform, false);
             Currency("HardCurrency", root.transform, true);
@@ -244,6 +249,7 @@ namespace Host
             Button("PrivacyPolicy", p, settings.OnPrivacyPolicyLinkBtn);
             Button("RestorePurchases", p, settings.OnRestorePurchaseBtn);
             Button("PrivacySettings", p, Obj("PrivacySettingsHandler", p).Add<SpilPrivacyPolicy>().ShowPrivacyPolicy);
+            Button("Website", p, Obj("WebsiteLink", p).Add<OpenHyperlinks>().Set("_hyperlink", "https://example.com/").OpenHyperlink);
             var login = Button("Login", Ui("LoginRoot", p).transform);
             var signOut = Button("SignOut", Ui("SignOutRoot", p).transform);
             Obj("AuthButton", p).Add<AuthButton>().Set("_loginButtonGO", login.transform.parent.gameObject).Set("_loginBtn", login)
@@ -350,6 +356,28 @@ namespace Host
             go.Add<SkinPreview>().Set("_root", root).Set("_previewCamera", camera);
         }
 
+        /// <summary>A hidden tutorial tip with the hand that loops a tap over it.</summary>
+        private static GameObject TipWithHand(string name, Transform parent)
+        {
+            var tip = Ui(name, parent, false);
+            var hand = Small(Ui("Hand", tip.transform));
+            tip.Add<TutorialHand>().Set("_handParentTr", hand.transform).Set("_handImg", Image("HandImage", hand.transform))
+                .Set("_circleImg", Image("Circle", hand.transform)).Set("_stripeImg", Image("Stripe", hand.transform))
+                .Set("_scaleCurveForFirstIteration_tap", AnimationCurve.Linear(0, 0, 1, 1));
+            return tip;
+        }
+
+        /// <summary>The debug screen with the remote test values, hidden until the debug options show it.</summary>
+        private static void BuildParametersTest(Transform parent)
+        {
+            var go = Ui("ParametersTest", parent, false);
+            var test = go.Add<Test.ParametersTest>();
+            foreach (var text in new[] { "_testParamInt", "_testParamLong", "_testParamFloat", "_testParamString", "_testParamBool" })
+            {
+                test.Set(text, Text(text.TrimStart('_'), go.transform));
+            }
+        }
+
         /// <summary>The tutorial's tips, the tap blocker and the mask whose hole leaves the upgrade button free.</summary>
         private static TutorialUIRefs BuildTutorialUi(Transform parent, List<AbilityButton> tabs)
         {
@@ -370,10 +398,14 @@ namespace Host
             texture.Apply();
             hole.Add<RaycastMask>();
             hole.GetComponent<Image>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            var arrow = Image("Arrow", mask.transform);
+            arrow.raycastTarget = false;
+            arrow.transform.position = upgrade.position + new Vector3(0, 100, 0);
+            arrow.gameObject.Add<TutorialArrow>();
             return new TutorialUIRefs
             {
-                LaunchTip = Ui("LaunchTip", ui.transform, false),
-                ThrowBombTip = Ui("ThrowBombTip", ui.transform, false),
+                LaunchTip = TipWithHand("LaunchTip", ui.transform),
+                ThrowBombTip = TipWithHand("ThrowBombTip", ui.transform),
                 Blocker = blocker,
                 UpgradeMask = mask,
             };
