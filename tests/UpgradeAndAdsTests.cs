@@ -32,6 +32,7 @@ namespace Tests
             typeof(FreeAbilityGenerator).GetProperty("GeneratedReward").SetValue(null, null);
             AdmobManager.TotalClicks = 0;
             PlayerProfile.IsChestCollected = false;
+            AbilityButton.ActiveNow = false;
         }
 
         /// <summary>A player past the first-run tutorial, with the given balance.</summary>
@@ -222,8 +223,10 @@ namespace Tests
             for (var i = 0; i < 4; i++) AdmobManager.DoInterstitial();
             Assert.Equal((0, 0), (Tracked("playerDies"), AdmobManager.TotalClicks));
 
-            Wait(30);
-            for (var i = 0; i < 3; i++) AdmobManager.DoInterstitial();
+            // A run outlasts the timer; its collect is a click, and so is each call below.
+            Run("tap", "wait 40", "click Collect");
+            Assert.Equal(1, AdmobManager.TotalClicks);
+            for (var i = 0; i < 2; i++) AdmobManager.DoInterstitial();
             Assert.Equal(0, Tracked("playerDies"));
             AdmobManager.DoInterstitial();
             Assert.Equal(1, Tracked("playerDies"));
