@@ -22,19 +22,6 @@ namespace Tests
     /// <summary>Ability upgrades, the free ability and gift, ads and the debug options.</summary>
     public class UpgradeAndAdsTests : GameTest
     {
-        public UpgradeAndAdsTests()
-        {
-            // Static state of the game that a new start of the app clears.
-            foreach (var name in new[] { "_totalThrows", "_throwsLeft" })
-            {
-                typeof(FreeAbilityGenerator).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            }
-            typeof(FreeAbilityGenerator).GetProperty("GeneratedReward").SetValue(null, null);
-            AdmobManager.TotalClicks = 0;
-            PlayerProfile.IsChestCollected = false;
-            AbilityButton.ActiveNow = false;
-        }
-
         /// <summary>A player past the first-run tutorial, with the given balance.</summary>
         private void StartPlayed(long soft = 0)
         {
