@@ -166,9 +166,15 @@ namespace Host
                 Out.WriteLine($"character: state={character.State} distance={character.DistanceReached:0.0} bombs={character.remainingTap} " +
                               $"tutorial={Tutorial.TutorialManager.Instance?.Running == true} paused={TimeManagement.CustomTime.LocalTimeScale <= 0}");
             }
+            var services = NPBinding.GameServices;
+            var achievements = "";
+            services.LoadAchievements((list, error) => achievements = list == null ? error : string.Join(" ", list.Select(a => $"{a.GlobalIdentifier}={a.PercentageCompleted:0}%")));
+            Out.WriteLine($"services: signedIn={services.LocalUser.IsAuthenticated} cloud={NPBinding.CloudServices.IsInitialised()} profileReady={PlayerProfile.IsReady} achievements: {achievements}");
+            var pause = Object.FindObjectsOfType<UI.PauseScreen>().Where(p => ((GameObject)p.Get("_root")).activeSelf)
+                .Select(p => ((GameObject)p.Get("_goText")).activeSelf ? "PauseScreen:go" : ((GameObject)p.Get("_readyText")).activeSelf ? "PauseScreen:ready" : "PauseScreen");
             var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
             var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
-            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups)));
+            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups).Concat(pause)));
         }
     }
 }

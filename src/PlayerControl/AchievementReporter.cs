@@ -49,6 +49,21 @@ namespace PlayerControl
             AutoLogin.LoginSuccess.Subscribe(x => FetchAchievements()).AddTo(this);
 
             AutoLogin.SignoutSuccess.Subscribe(x => WipeOutAchievementData()).AddTo(this);
+
+            // Each profile counter feeds the achievement named after it, one step per count.
+            ReportOn(PlayerProfile.TotalBounceChanged, nameof(PlayerProfileData.TotalBounces));
+            ReportOn(PlayerProfile.TotalLaunchesChanged, nameof(PlayerProfileData.LaunchCount));
+            ReportOn(PlayerProfile.PerfectLaunchCountChanged, nameof(PlayerProfileData.PerfectLaunchCount));
+            ReportOn(PlayerProfile.DestroyedObjCountChanged, nameof(PlayerProfileData.DestroyedObjCount));
+            ReportOn(PlayerProfile.TotalHighscoresChanged, nameof(PlayerProfileData.TotalHighscoresCount));
+            ReportOn(PlayerProfile.ChestsOpenedCountChanged, nameof(PlayerProfileData.TotalChestOpenedCount));
+            ReportOn(PlayerProfile.TotalDistanceChanged, nameof(PlayerProfileData.TotalDistance));
+            ReportOn(PlayerProfile.TotalSoftCurrencyChanged, nameof(PlayerProfileData.TotalSoftCurrency));
+        }
+
+        private void ReportOn(Signal<long> counter, string achievementId)
+        {
+            counter.Subscribe(x => ReportAchievement(achievementId, (int) x)).AddTo(this);
         }
 
         private void FetchAchievements()

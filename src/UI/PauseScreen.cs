@@ -111,7 +111,7 @@ namespace UI
             var character = Character.Instance;
             if (character == null) return false;
             if (Tutorial.TutorialManager.Instance.Running) return false;
-            if (character.State == ECharacterState.WaitingForStart) return false;
+            if (character.State == ECharacterState.Idle) return false;
             if (character.State == ECharacterState.Stopped) return false;
             if (character.State == ECharacterState.Reskin) return false;
             return true;

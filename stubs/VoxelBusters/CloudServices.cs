@@ -1,5 +1,5 @@
 // Stand-in for the native plugins' cloud key-value store (VoxelBusters): it initialises while the
-// user is signed in and online, and keeps its values in memory.
+// user is signed in, online and the servers answer, and keeps its values in memory.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,7 +21,8 @@ namespace VoxelBusters.NativePlugins
 
         public void Initialise()
         {
-            var success = NPBinding.GameServices.LocalUser.IsAuthenticated && NPBinding.NetworkConnectivity.IsConnected;
+            var services = NPBinding.GameServices;
+            var success = services.LocalUser.IsAuthenticated && services.ServersReachable && NPBinding.NetworkConnectivity.IsConnected;
             _initialised |= success;
             KeyValueStoreDidInitialiseEvent?.Invoke(success);
         }

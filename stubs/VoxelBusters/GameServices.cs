@@ -14,6 +14,10 @@ namespace VoxelBusters.NativePlugins
 
         public LocalUser LocalUser { get; } = new LocalUser();
 
+        // Host/test-facing: whether the services' servers answer (achievements, cloud store);
+        // sign-in works from the device's account either way.
+        public bool ServersReachable = true;
+
         public bool IsAvailable()
         {
             return NPBinding.NetworkConnectivity.IsConnected;
@@ -21,9 +25,9 @@ namespace VoxelBusters.NativePlugins
 
         public void LoadAchievements(LoadAchievementsCompletion onCompletion)
         {
-            if (!NPBinding.NetworkConnectivity.IsConnected)
+            if (!NPBinding.NetworkConnectivity.IsConnected || !ServersReachable)
             {
-                onCompletion?.Invoke(null, "The device is offline.");
+                onCompletion?.Invoke(null, "The device is offline or the servers do not answer.");
                 return;
             }
             onCompletion?.Invoke(_achievements.Values.ToArray(), null);

@@ -1,0 +1,203 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using BombIt;
+using Host;
+using PlayerControl;
+using TheNextFlow.UnityPlugins;
+using Tutorial;
+using UI;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>Issue 11: pause on focus loss, sign-in and achievements, profile persistence, the tutorial.</summary>
+    public class ProfileTests : GameTest
+    {
+        private static bool SignedIn => NPBinding.GameServices.LocalUser.IsAuthenticated;
+
+        /// <summary>A start of the player up to the game scene (the splash takes a frame to ask for the privacy answer).</summary>
+        private void Begin(System.Action beforeAccept = null)
+        {
+            Start();
+            Run("wait 0");
+            beforeAccept?.Invoke();
+            Run("accept", "wait 1");
+        }
+
+        /// <summary>Writes a profile with the tutorial done, then starts again.</summary>
+        private void StartPastTutorial(System.Action beforeAccept = null)
+        {
+            Begin();
+            PlayerProfile.CompleteTutorial(true);
+            Begin(beforeAccept);
+        }
+
+        /// <summary>The line of the host's state or buttons output that starts with the given word.</summary>
+        private string Line(string command, string start)
+        {
+            Output.GetStringBuilder().Clear();
+            Run(command);
+            return Output.ToString().Split('\n').First(l => l.StartsWith(start)).Trim();
+        }
+
+        private static double Progress(string achievementId)
+        {
+            double progress = -1;
+            NPBinding.GameServices.LoadAchievements((list, error) => progress = list.First(a => a.GlobalIdentifier == achievementId).PercentageCompleted);
+            return progress;
+        }
+
+        [Fact]
+        public void Losing_focus_in_flight_stops_time_until_ready_then_go()
+        {
+            StartPastTutorial();
+            Run("tap", "wait 2", "focus off");
+            var character = Character.Instance;
+            var distance = character.DistanceReached;
+            Wait(3);
+            Assert.Equal(distance, character.DistanceReached);
+            Assert.EndsWith("PauseScreen", Line("state", "screens:"));
+
+            Run("focus on", "wait 0.5");
+            Assert.EndsWith("PauseScreen:ready", Line("state", "screens:"));
+            Wait(0.7f);
+            Assert.EndsWith("PauseScreen:go", Line("state", "screens:"));
+            Assert.Equal(distance, character.DistanceReached);
+            Wait(0.5f);
+            Assert.DoesNotContain("PauseScreen", Line("state", "screens:"));
+            Wait(1);
+            Assert.True(character.DistanceReached > distance);
+        }
+
+        [Theory]
+        [InlineData(ECharacterState.Idle, false)]
+        [InlineData(ECharacterState.Stopped, false)]
+        [InlineData(ECharacterState.Launch, true)]
+        public void No_pause_while_waiting_stopped_or_in_the_tutorial(ECharacterState state, bool tutorial)
+        {
+            if (tutorial) Begin();
+            else StartPastTutorial();
+            Run(tutorial ? "wait 6" : "wait 0", state == ECharacterState.Idle ? "wait 0" : "tap", state == ECharacterState.Stopped ? "wait 25" : "wait 2");
+            Assert.Equal(state, Character.Instance.State);
+
+            Run("focus off", "wait 1");
+
+            Assert.False(PauseScreen.IsPaused);
+            Assert.DoesNotContain("PauseScreen", Line("state", "screens:"));
+            Run("focus on");
+        }
+
+        [Fact]
+        public void Auto_login_syncs_the_cloud_and_reports_counters_as_steps_of_achievements()
+        {
+            Begin(() =>
+            {
+                NPBinding.CloudServices.SetLong("highScore", 500);
+                NPBinding.GameServices.SetNoOfStepsForCompletingAchievement("LaunchCount", 4);
+            });
+            Run("wait 5", "tap", "wait 1");
+
+            Assert.True(SignedIn);
+            Assert.True(PlayerProfile.IsReady);
+            Assert.Equal(500, PlayerProfile.HighScore);
+            Assert.Equal(1, NPBinding.CloudServices.GetLong("LaunchCount"));
+            Assert.Equal(25, Progress("LaunchCount"));
+        }
+
+        [Fact]
+        public void The_auth_buttons_follow_the_sign_in_and_need_a_connection()
+        {
+            StartPastTutorial();
+            Run("click SettingsButton", "wait 1");
+            Assert.Contains(" SignOut ", Line("buttons", "buttons:"));
+
+            Run("online off", "click SignOut", "wait 0.5");
+            Assert.True(SignedIn);
+            Assert.Contains("NoInternetPopUp", Line("state", "screens:"));
+
+            Run("click CloseNoInternet", "online on", "click SignOut", "wait 0.1");
+            Assert.False(SignedIn);
+            Assert.Contains(" Login ", Line("buttons", "buttons:"));
+
+            Run("click Login", "wait 0.1");
+            Assert.True(SignedIn);
+            Assert.Contains(" SignOut ", Line("buttons", "buttons:"));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void After_a_sign_out_the_next_start_asks_once_whether_to_sign_in(bool yes)
+        {
+            StartPastTutorial();
+            Run("click SettingsButton", "wait 1", "click SignOut", "wait 0.1");
+
+            Begin();
+            Assert.True(MobileNativePopups.IsDialogOpen);
+            Assert.False(SignedIn || PlayerProfile.IsReady);
+            Run(yes ? "dialog yes" : "dialog no", "wait 0.1");
+            Assert.Equal(yes, SignedIn);
+            Assert.True(PlayerProfile.IsReady);
+
+            Begin();
+            Assert.False(MobileNativePopups.IsDialogOpen);
+            Assert.Equal(yes, SignedIn);
+            Assert.True(PlayerProfile.IsReady);
+        }
+
+        [Fact]
+        public void Unreachable_servers_leave_the_profile_ready_then_achievements_and_cloud_retry()
+        {
+            StartPastTutorial(() => NPBinding.GameServices.ServersReachable = false);
+            Run("tap", "wait 1");
+            Assert.True(SignedIn && PlayerProfile.IsReady);
+            Assert.False(NPBinding.CloudServices.IsInitialised());
+            var fetched = (IDictionary)Object.FindObjectOfType<AchievementReporter>().Get("_achievements");
+            Assert.Empty(fetched);
+
+            NPBinding.GameServices.ServersReachable = true;
+            NPBinding.CloudServices.SetString("abilityLevels", "speed:3");
+            Wait(5);
+            Assert.NotEmpty(fetched);
+            Wait(21);
+            Assert.False(NPBinding.CloudServices.IsInitialised());
+            Wait(3);
+            Assert.True(NPBinding.CloudServices.IsInitialised());
+            Assert.Equal(3, PlayerProfile.GetUpgradeLevel("speed"));
+        }
+
+        [Fact]
+        public void Profile_changes_and_prefs_are_read_back_after_a_restart()
+        {
+            StartPastTutorial();
+            Run("tap", "wait 25", "click Collect", "wait 2", "click SettingsButton", "wait 1", "click SignOut");
+            var (best, soft) = (PlayerProfile.HighScore, PlayerProfile.SoftCurrency);
+            Assert.True(best > 0 && soft > 0);
+
+            Begin();
+
+            Assert.Equal((best, soft, 1L, true), (PlayerProfile.HighScore, PlayerProfile.SoftCurrency, PlayerProfile.LaunchCount, PlayerProfile.TutorialCompleted));
+            Assert.Equal(0, PlayerPrefs.GetInt("AutoLogin_ShouldAutoLog", 1));
+            Assert.Equal(2, PlayerPrefs.GetInt("admob_GameSession"));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void A_corrupt_or_cleared_profile_file_gives_a_new_profile(bool corrupt)
+        {
+            StartPastTutorial();
+            PlayerProfile.AddSoftCurrency(50);
+            if (corrupt) File.WriteAllText(PlayerProfile.FullPath, "not a profile");
+            else PlayerProfile.ClearProfile();
+
+            Begin();
+
+            Assert.Equal((0L, false), (PlayerProfile.SoftCurrency, PlayerProfile.TutorialCompleted));
+            Assert.True(TutorialManager.Instance.Running);
+        }
+    }
+}
