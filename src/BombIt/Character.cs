@@ -677,6 +677,7 @@ namespace BombIt
                 // Any non-obstacle contact counts as ground. The settling check starts only when
                 // this contact is what switches the ragdoll on.
                 State = ECharacterState.Ragdoll;
+                OnTouchToGround?.Invoke();
                 if (!bzRagdoll.IsRagdolled && bzRagdoll._state == BzRagdoll.RagdollState.Animated)
                 {
                     bzRagdoll.IsRagdolled = true;
@@ -733,6 +734,7 @@ namespace BombIt
                 case ECharacterState.Idle:
                 case ECharacterState.PreLaunch:
                 case ECharacterState.Launch:
+                case ECharacterState.Complete:
                     return;
             }
 

@@ -124,6 +124,8 @@ namespace UI
         /// </summary>
         private void ReloadCurrentScene()
         {
+            // The reward is paid and the popup closed: the run is complete until the reset.
+            Character.Instance.State = ECharacterState.Complete;
             RateUsManager
                 .RateUsWindowClose
                 .Throttle(TimeSpan.FromSeconds(1))
