@@ -172,9 +172,12 @@ namespace Host
             Out.WriteLine($"services: signedIn={services.LocalUser.IsAuthenticated} cloud={NPBinding.CloudServices.IsInitialised()} profileReady={PlayerProfile.IsReady} achievements: {achievements}");
             var pause = Object.FindObjectsOfType<UI.PauseScreen>().Where(p => ((GameObject)p.Get("_root")).activeSelf)
                 .Select(p => ((GameObject)p.Get("_goText")).activeSelf ? "PauseScreen:go" : ((GameObject)p.Get("_readyText")).activeSelf ? "PauseScreen:ready" : "PauseScreen");
+            var tips = Tutorial.TutorialManager.Instance?.Get("_tutorialUIRefs") is Tutorial.TutorialUIRefs refs
+                ? new[] { refs.LaunchTip, refs.ThrowBombTip, refs.Blocker.gameObject, refs.UpgradeMask }.Where(g => g.activeInHierarchy).Select(g => g.name)
+                : Enumerable.Empty<string>();
             var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
             var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
-            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups).Concat(pause)));
+            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups).Concat(pause).Concat(tips)));
         }
     }
 }

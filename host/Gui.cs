@@ -354,6 +354,8 @@ namespace Host
         private static TutorialUIRefs BuildTutorialUi(Transform parent, List<AbilityButton> tabs)
         {
             var ui = Ui("TutorialUI", parent);
+            // Drawn above the shared buttons' canvas, so the mask covers them too.
+            ui.Add<Canvas>().sortingOrder = 2;
             var blocker = Ui("Blocker", ui.transform, false).AddComponent<Image>();
             var mask = Ui("UpgradeMask", ui.transform, false);
             mask.Add<ImageForHoleRaycast>();

@@ -1,12 +1,15 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BombIt;
 using Host;
 using PlayerControl;
 using TheNextFlow.UnityPlugins;
+using TimeManagement;
 using Tutorial;
 using UI;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -48,6 +51,56 @@ namespace Tests
             double progress = -1;
             NPBinding.GameServices.LoadAchievements((list, error) => progress = list.First(a => a.GlobalIdentifier == achievementId).PercentageCompleted);
             return progress;
+        }
+
+        [Fact]
+        public void The_first_run_tutorial_runs_its_steps_once()
+        {
+            var redZones = 0;
+            using var counting = Character.InRedZone.Subscribe(_ => redZones++);
+            Begin();
+            var refs = (TutorialUIRefs)TutorialManager.Instance.Get("_tutorialUIRefs");
+            Assert.Equal("screens: Header", Line("state", "screens:"));
+
+            Run("wait 5");
+            Assert.True(refs.LaunchTip.activeSelf && CustomTime.LocalTimeScale == 0);
+            Assert.Equal((3, 0f), (redZones, Character.deltaX));
+
+            Run("tap", "wait 5", "tap");
+            Assert.Contains("tap: covered by Blocker", Output.ToString());
+            Run("wait 5");
+            Assert.True(refs.ThrowBombTip.activeSelf && CustomTime.LocalTimeScale == 0);
+            Assert.True(Character.Instance.transform.position.y <= 5);
+            Run("tap", "wait 5");
+            Assert.True(refs.ThrowBombTip.activeSelf && Character.Instance.remainingTap == 2);
+            Run("tap", "wait 20");
+            Assert.False(refs.ThrowBombTip.activeSelf || refs.Blocker.gameObject.activeSelf);
+
+            Run("click Collect", "wait 2");
+            Assert.True(refs.UpgradeMask.activeSelf);
+            Assert.Equal("buttons: Upgrade", Line("buttons", "buttons:"));
+            Run("click Upgrade", "wait 1");
+            Assert.True(PlayerProfile.TutorialCompleted);
+            Assert.Equal(1, PlayerProfile.GetUpgradeLevel("speed"));
+            Assert.Contains("BrandingScreen", Line("state", "screens:"));
+
+            Begin();
+            Assert.False(TutorialManager.Instance.Running);
+        }
+
+        [Fact]
+        public void The_tutorial_launch_ignores_upgrades_and_tops_gold_up_to_the_upgrade_price()
+        {
+            Begin();
+            for (var i = 0; i < 3; i++) PlayerProfile.UpgradeAbility("speed");
+            // Launch at the tip, a tap while climbing, a throw at each of the two tips, landing.
+            Run("wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 20");
+            Assert.Equal(GameConstants.LaunchPower, (float)Character.Instance.Get("launchPower"));
+
+            Run("click Collect", "wait 2");
+
+            var speed = ((List<AbilityData>)RuntimeSettings.Settings.AbilitySettings.Get("_abilityList"))[0];
+            Assert.Equal(AbilityButton.GetAbilityPriceByAbilityData(speed) + 1, PlayerProfile.SoftCurrency);
         }
 
         [Fact]

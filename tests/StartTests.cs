@@ -24,7 +24,7 @@ namespace Tests
         {
             Start();
             Wait(1);
-            Assert.Null(GUIManager.Instance);
+            Assert.True(GUIManager.Instance == null);
 
             Run("accept", "wait 2");
 
