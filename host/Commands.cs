@@ -175,9 +175,9 @@ namespace Host
             var tips = Tutorial.TutorialManager.Instance?.Get("_tutorialUIRefs") is Tutorial.TutorialUIRefs refs
                 ? new[] { refs.LaunchTip, refs.ThrowBombTip, refs.Blocker.gameObject, refs.UpgradeMask }.Where(g => g.activeInHierarchy).Select(g => g.name)
                 : Enumerable.Empty<string>();
-            var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
+            var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name).Concat(pause).Concat(tips);
             var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
-            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups).Concat(pause).Concat(tips)));
+            Out.WriteLine("screens: " + string.Join(" ", screens.Concat(popups)));
         }
     }
 }
