@@ -145,6 +145,19 @@ namespace BombIt
             _instance = this;
             State = ECharacterState.Idle;
             Skins.SkinUnlocker.NewSkinUnlockedByScore.Subscribe(OnNewSkinUnlockedPopUpOpen).AddTo(this);
+            // The reset starts the next run from the start pose, as a fresh scene would.
+            RewardPopup.Reset.Subscribe(x =>
+            {
+                StopAllCoroutines();
+                bzRagdoll.IsRagdolled = false;
+                rb.velocity = Vector3.zero;
+                transform.position = startPosition;
+                bombRoot.SetActive(true);
+                launchRoutine = null;
+                _stopVariables = false;
+                OnStateChanged -= OnStateChangedLocal;
+                Start();
+            }).AddTo(this);
         }
 
         internal Transform GetTransform()
