@@ -120,7 +120,8 @@ namespace UI
 
         /// <summary>
         /// The reset fires only after the rate-us window has closed; Throttle waits until 1 s
-        /// passes with no further close events, then sends a single Reset.
+        /// passes with no further close events, then sends a single Reset, and Take(1) ends this
+        /// collect's subscription so later collects do not reset again through it.
         /// </summary>
         private void ReloadCurrentScene()
         {
@@ -129,6 +130,7 @@ namespace UI
             RateUsManager
                 .RateUsWindowClose
                 .Throttle(TimeSpan.FromSeconds(1))
+                .Take(1)
                 .Subscribe(x => { Reset.Fire(); })
                 .AddTo(this);
             
