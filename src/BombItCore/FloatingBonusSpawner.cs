@@ -4,6 +4,7 @@ using BombIt;
 using Pooling;
 using RuntimeSettings;
 using RuntimeSettings.SettingsTypes;
+using UniRx;
 using UnityEngine;
 
 namespace BombItCore
@@ -28,6 +29,8 @@ namespace BombItCore
                 CalculateChances();
             }
             remainingBonuses = GameConstants.MaxFloatingBonuses;
+            // Each run after a reset offers the full number of bonuses again.
+            UI.RewardPopup.Reset.Subscribe(x => remainingBonuses = GameConstants.MaxFloatingBonuses).AddTo(this);
             this.StartCoroutine(SpawnFloatingBonuses());
         }
 
