@@ -100,6 +100,8 @@ namespace Host
             var ground = Obj("Ground", go.transform).Add<BoxCollider>();
             ground.center = new Vector3(0, -0.5f, 0);
             ground.size = new Vector3(260, 1, TileLength);
+            // A tile's ground is indestructable geometry: a bomb blast that reaches it pushes the character.
+            ground.gameObject.Add<Indestructable>();
             for (var i = 0; i < 3; i++)
             {
                 var obstacle = Obj("Obstacle" + i, go.transform);
