@@ -76,7 +76,7 @@ namespace Tests
             Run("tap", "wait 20");
             Assert.False(refs.ThrowBombTip.activeSelf || refs.Blocker.gameObject.activeSelf);
 
-            Run("click Collect", "wait 2");
+            Run("click SelectNewSkin", "wait 1", "click Collect", "wait 2");
             Assert.True(refs.UpgradeMask.activeSelf);
             Assert.Equal("buttons: Upgrade", Line("buttons", "buttons:"));
             Run("click Upgrade", "wait 1");
@@ -92,12 +92,12 @@ namespace Tests
         public void The_tutorial_launch_ignores_upgrades_and_tops_gold_up_to_the_upgrade_price()
         {
             Begin();
-            for (var i = 0; i < 3; i++) PlayerProfile.UpgradeAbility("speed");
+            for (var i = 0; i < 5; i++) PlayerProfile.UpgradeAbility("speed");
             // Launch at the tip, a tap while climbing, a throw at each of the two tips, landing.
             Run("wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 20");
             Assert.Equal(GameConstants.LaunchPower, (float)Character.Instance.Get("launchPower"));
 
-            Run("click Collect", "wait 2");
+            Run("click SelectNewSkin", "wait 1", "click Collect", "wait 2");
 
             var speed = ((List<AbilityData>)RuntimeSettings.Settings.AbilitySettings.Get("_abilityList"))[0];
             Assert.Equal(AbilityButton.GetAbilityPriceByAbilityData(speed) + 1, PlayerProfile.SoftCurrency);
