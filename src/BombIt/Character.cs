@@ -145,6 +145,19 @@ namespace BombIt
             _instance = this;
             State = ECharacterState.Idle;
             Skins.SkinUnlocker.NewSkinUnlockedByScore.Subscribe(OnNewSkinUnlockedPopUpOpen).AddTo(this);
+            // The reset starts the next run from the start pose, as a fresh scene would.
+            RewardPopup.Reset.Subscribe(x =>
+            {
+                StopAllCoroutines();
+                bzRagdoll.IsRagdolled = false;
+                rb.velocity = Vector3.zero;
+                transform.position = startPosition;
+                bombRoot.SetActive(true);
+                launchRoutine = null;
+                _stopVariables = false;
+                OnStateChanged -= OnStateChangedLocal;
+                Start();
+            }).AddTo(this);
         }
 
         internal Transform GetTransform()
@@ -677,6 +690,7 @@ namespace BombIt
                 // Any non-obstacle contact counts as ground. The settling check starts only when
                 // this contact is what switches the ragdoll on.
                 State = ECharacterState.Ragdoll;
+                OnTouchToGround?.Invoke();
                 if (!bzRagdoll.IsRagdolled && bzRagdoll._state == BzRagdoll.RagdollState.Animated)
                 {
                     bzRagdoll.IsRagdolled = true;
@@ -733,6 +747,7 @@ namespace BombIt
                 case ECharacterState.Idle:
                 case ECharacterState.PreLaunch:
                 case ECharacterState.Launch:
+                case ECharacterState.Complete:
                     return;
             }
 

@@ -120,13 +120,17 @@ namespace UI
 
         /// <summary>
         /// The reset fires only after the rate-us window has closed; Throttle waits until 1 s
-        /// passes with no further close events, then sends a single Reset.
+        /// passes with no further close events, then sends a single Reset, and Take(1) ends this
+        /// collect's subscription so later collects do not reset again through it.
         /// </summary>
         private void ReloadCurrentScene()
         {
+            // The reward is paid and the popup closed: the run is complete until the reset.
+            Character.Instance.State = ECharacterState.Complete;
             RateUsManager
                 .RateUsWindowClose
                 .Throttle(TimeSpan.FromSeconds(1))
+                .Take(1)
                 .Subscribe(x => { Reset.Fire(); })
                 .AddTo(this);
             
