@@ -82,6 +82,23 @@ namespace Host
                     Prefab($"World/W{world:D2}T{tile:D2}", Tile(world, tile));
                 }
             }
+
+            // The sequential generator's world definition: world 2's tiles and a block pool.
+            var worldDef = ScriptableObject.CreateInstance<WorldDefData>();
+            worldDef.Elements = new System.Collections.Generic.List<WorldDefData.WorldElement>();
+            for (var tile = 1; tile <= 3; tile++)
+            {
+                worldDef.Elements.Add(new WorldDefData.WorldElement { tileBlock = Resources.Load<GameObject>($"World/W02T{tile:D2}") });
+            }
+            worldDef.SpawningPool = Obj("WorldBlocksPool");
+            worldDef.SpawningPool.Add<PathologicalGames.SpawnPool>();
+            Resources.Register("Environment/WorldDef", worldDef);
+
+            // The dummy generator's plane (10 x 10 before its scale) and obstacle.
+            Prefab("Prefabs/DummyGround", Obj("DummyGround")).Add<BoxCollider>().size = new Vector3(10, 0.1f, 10);
+            var dummyObstacle = Prefab("Prefabs/DummyObstacle", Obj("DummyObstacle"));
+            dummyObstacle.Add<BoxCollider>();
+            dummyObstacle.Add<Obstacle>();
         }
 
         public const float TileLength = 300f;
@@ -99,7 +116,9 @@ namespace Host
             block.EndPoint.localPosition = new Vector3(0, 0, TileLength / 2);
             var ground = Obj("Ground", go.transform).Add<BoxCollider>();
             ground.center = new Vector3(0, -0.5f, 0);
-            ground.size = new Vector3(260, 1, TileLength);
+            // Wider than the |x| 130 border the character is turned back at, so a body that slides
+            // past it still lies on the ground.
+            ground.size = new Vector3(400, 1, TileLength);
             // A tile's ground is indestructable geometry: a bomb blast that reaches it pushes the character.
             ground.gameObject.Add<Indestructable>();
             for (var i = 0; i < 3; i++)
@@ -153,6 +172,16 @@ namespace Host
         {
             var environment = Obj("EnvironmentGenerator");
             environment.Add<EnvironmentGenerator>().Set("egConfig", Load<WorldGenerationSetConfig>("Environment/WorldConfig"));
+
+            // The other two generators stand far to the sides of the run's track. Nothing in the
+            // game starts the sequential one: its InitPlayer and LoadWorld wait for a caller.
+            var sequential = Obj("WorldGeneratorSequential");
+            sequential.transform.position = new Vector3(3000, 0, 0);
+            sequential.Add<WorldGeneratorSequential>().Set("worldRoot", sequential.transform);
+            var dummy = Obj("DummyWorldGenerator");
+            dummy.transform.position = new Vector3(-3000, 0, 0);
+            dummy.Add<DummyWorldGenerator>().Set("WorldSize", new Vector2(2, 3))
+                .Set("Ground", Load<GameObject>("Prefabs/DummyGround")).Set("Obstacle", Load<GameObject>("Prefabs/DummyObstacle"));
         }
     }
 }
