@@ -24,7 +24,7 @@ namespace Tests
         {
             Start();
             Wait(1);
-            Assert.Null(GUIManager.Instance);
+            Assert.True(GUIManager.Instance == null); // Unity null: a manager left from an earlier test is destroyed
 
             Run("accept", "wait 2");
 
