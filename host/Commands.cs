@@ -165,6 +165,9 @@ namespace Host
             {
                 Out.WriteLine($"character: state={character.State} distance={character.DistanceReached:0.0} bombs={character.remainingTap} " +
                               $"tutorial={Tutorial.TutorialManager.Instance?.Running == true} paused={TimeManagement.CustomTime.LocalTimeScale <= 0}");
+                var data = (PlayerProfileData)Object.FindObjectOfType<PlayerProfile>().Get("_profile");
+                Out.WriteLine($"run: gauge={Character.deltaX:0.00} perfect={data.PerfectLaunchCount} bounces={data.TotalBounces} broken={data.DestroyedObjCount} " +
+                              $"at={character.bzRagdoll.GetHipsTransform().position} camera={Camera.main.GetComponent<CameraControl>().mode}@{Camera.main.transform.position}");
             }
             var screens = Object.FindObjectsOfType<ParentScreen>().Where(s => (bool)s.Get("ActiveNow")).Select(s => s.name);
             var popups = Object.FindObjectsOfType<UIElement>().Select(e => e.transform.parent.name);
