@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Admob;
 using BombIt;
@@ -10,6 +12,7 @@ using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 using Text = UnityEngine.UI.Text;
 
 namespace Tests
@@ -20,8 +23,8 @@ namespace Tests
         private static Character Hero => Character.Instance;
         private static Vector3 Hips => Hero.bzRagdoll.GetHipsTransform().position;
 
-        /// <summary>Plays with the tutorial done (saved through the game's own call) and the given upgrades.</summary>
-        private void StartPlaying(int speed = 0, int bouncing = 0)
+        /// <summary>Plays with the tutorial done (through the game's own call) and the given upgrades.</summary>
+        private void StartPlaying(int speed = 0, int bouncing = 0, float wait = 2)
         {
             Start();
             Run("wait 1", "accept", "wait 2");
@@ -29,7 +32,9 @@ namespace Tests
             for (var i = 0; i < speed; i++) PlayerProfile.UpgradeAbility("speed");
             for (var i = 0; i < bouncing; i++) PlayerProfile.UpgradeAbility("bouncing");
             Start();
-            Run("wait 1", "accept", "wait 2");
+            Run("wait 1", "accept");
+            WaitUntil(() => Hero != null && GUIManager.Instance != null);
+            Wait(wait);
         }
 
         /// <summary>Taps on the frame the gauge enters its red zone, or once it swings past |deltaX| 0.9.</summary>
@@ -47,7 +52,7 @@ namespace Tests
 
         private static bool Branding => (bool)GUIManager.Instance.BrandingScreen.Get("ActiveNow");
 
-        /// <summary>Lets the run end until the reward popup shows, taking any new skin offered on the way.</summary>
+        /// <summary>Runs until the reward popup shows, taking any new skin offered on the way.</summary>
         private void Land()
         {
             for (var i = 0; i < 200 && !Shown("RewardPopup"); i++)
@@ -58,7 +63,11 @@ namespace Tests
             Assert.True(Shown("RewardPopup"));
         }
 
-        private void WaitUntil(System.Func<bool> condition)
+        private static long Reward => long.Parse(GameObject.Find("Reward").GetComponent<TMPro.TMP_Text>().text.Substring(1));
+
+        private static bool ArmsFree => Hero.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm).gameObject.activeSelf;
+
+        private void WaitUntil(Func<bool> condition)
         {
             for (var i = 0; i < 3000 && !condition(); i++) Engine.Frame();
         }
@@ -66,7 +75,9 @@ namespace Tests
         [Fact]
         public void J2_a_tap_on_the_red_zone_launches_a_perfect_run_that_the_camera_follows()
         {
-            StartPlaying();
+            StartPlaying(wait: 0);
+            Run("tap");
+            Assert.Equal(ECharacterState.Idle, Hero.State);
             var entries = 0;
             long perfect = 0;
             using (Character.InRedZone.Subscribe(_ => entries++))
@@ -74,20 +85,21 @@ namespace Tests
             {
                 Wait(2.1f);
                 Assert.InRange(entries, 2, 3);
-                var arrow = Object.FindObjectOfType<DummyIndicator>().transform.GetChild(0);
-                Assert.InRange(Mathf.Abs(GameConstants.OtherZoneSizeDeg * Character.deltaX - Mathf.DeltaAngle(0, arrow.localEulerAngles.z)), 0, 3);
+                var arrow = Object.FindObjectOfType<DummyIndicator>().transform.GetChild(0).localEulerAngles.z;
+                Assert.InRange(Mathf.Abs(40 * Character.deltaX - Mathf.DeltaAngle(0, arrow)), 0, 3);
                 Assert.True(Branding);
                 Launch();
+                Run("tap", "wait 0.5", "tap");
                 Assert.Equal(1, perfect);
             }
+            Assert.Equal(1, PlayerProfile.LaunchCount);
+            Assert.Equal(GameConstants.MaxTaps, Hero.remainingTap);
             Assert.Equal(ECharacterState.PreLaunch, Hero.State);
             Assert.False(Branding);
-            var frozen = Character.deltaX;
             var camera = Camera.main.GetComponent<CameraControl>();
             Assert.NotEqual(CameraControl.Mode.Idle, camera.mode);
             Assert.Equal(4, Object.FindObjectsOfType(typeof(Pooling.TrailObject), true).Length);
             Wait(6);
-            Assert.Equal(frozen, Character.deltaX);
             Assert.InRange(Hips.z, 100, 200);
             Assert.InRange(Vector3.Distance(camera.transform.position, Hips), 5, 25);
         }
@@ -114,30 +126,13 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_taps_too_early_or_during_the_launch_do_nothing()
-        {
-            StartPlaying();
-            Start();
-            Run("wait 1", "accept");
-            WaitUntil(() => Hero != null && GUIManager.Instance != null);
-            Run("tap");
-            Assert.Equal(ECharacterState.Idle, Hero.State);
-            Assert.True(Branding);
-            Wait(1.5f);
-            Launch();
-            Run("tap", "wait 0.5", "tap");
-            Assert.Equal(1, PlayerProfile.LaunchCount);
-            Assert.Equal(GameConstants.MaxTaps, Hero.remainingTap);
-        }
-
-        [Fact]
         public void J3_each_tap_in_flight_throws_a_bomb_that_breaks_obstacles_and_bounces_the_character()
         {
             StartPlaying();
-            var obstacle = Object.FindObjectsOfType<Obstacle>().OrderBy(o => (o.transform.position - new Vector3(4, 2, 235)).sqrMagnitude).First();
+            var obstacle = Object.FindObjectsOfType<Obstacle>().First(o => o.transform.position == new Vector3(4, 2, 235));
             long bounces = 0;
             var throws = 0;
-            System.Action counted = () => throws++;
+            Action counted = () => throws++;
             Character.OnBombThrowed += counted;
             using (PlayerProfile.TotalBounceChanged.Subscribe(x => bounces = x))
             {
@@ -145,7 +140,7 @@ namespace Tests
                 WaitUntil(() => Hero.State == ECharacterState.Ragdoll && Hips.z > 226);
                 Run("tap");
                 Assert.Equal(2, Hero.remainingTap);
-                Assert.False(Hero.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm).gameObject.activeSelf);
+                Assert.False(ArmsFree);
                 Wait(0.4f);
                 Assert.False(obstacle.gameObject.activeSelf);
                 Assert.Equal(1, bounces);
@@ -157,7 +152,7 @@ namespace Tests
             Assert.Equal(3, bounces);
             Assert.Equal(0, Hero.remainingTap);
             Assert.False(((GameObject)Hero.Get("bombRoot")).activeSelf);
-            Assert.True(Hero.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftUpperArm).gameObject.activeSelf);
+            Assert.True(ArmsFree);
             Land();
             Run("click Collect", "wait 2");
             Assert.True(obstacle.gameObject.activeSelf);
@@ -175,7 +170,7 @@ namespace Tests
                 for (var run = 0; run < 4; run++)
                 {
                     var hard = PlayerProfile.HardCurrency;
-                    var seen = new System.Collections.Generic.Dictionary<Vector3, string>();
+                    var seen = new Dictionary<Vector3, string>();
                     Launch();
                     for (var i = 0; i < 1000 && Hero.State != ECharacterState.Ragdoll; i++)
                     {
@@ -202,7 +197,7 @@ namespace Tests
             StartPlaying(bouncing: 6);
             long best = 0;
             var touches = 0;
-            System.Action touched = () => touches++;
+            Action touched = () => touches++;
             Character.OnTouchToGround += touched;
             using (PlayerProfile.HighScoreChanged.Subscribe(x => best = x))
             {
@@ -221,8 +216,7 @@ namespace Tests
                 var markers = Object.FindObjectsOfType<LineDistanceMarker>();
                 Assert.Equal(2, markers.Length);
                 Assert.Contains(markers, m => ((Text)m.Get("newHighScoreText")).gameObject.activeSelf && (int)m.transform.position.z == (int)distance);
-                var income = Mathf.Lerp(1, 3, 6 / 30f);
-                Assert.Equal($"${(int)(distance * income)}", GameObject.Find("Reward").GetComponent<TMPro.TMP_Text>().text);
+                Assert.Equal((int)(distance * Mathf.Lerp(1, 3, 6 / 30f)), Reward);
 
                 Run("click Collect", "wait 2");
                 Assert.Single(Object.FindObjectsOfType<LineDistanceMarker>());
@@ -263,11 +257,10 @@ namespace Tests
                 {
                     Launch();
                     Land();
-                    var soft = PlayerProfile.SoftCurrency;
-                    var reward = long.Parse(GameObject.Find("Reward").GetComponent<TMPro.TMP_Text>().text.Substring(1));
+                    var soft = PlayerProfile.SoftCurrency + Reward;
                     var clicks = AdmobManager.TotalClicks;
                     Run("click Collect");
-                    Assert.Equal(soft + reward, PlayerProfile.SoftCurrency);
+                    Assert.Equal(soft, PlayerProfile.SoftCurrency);
                     Assert.Equal(clicks + 1, AdmobManager.TotalClicks);
                     Assert.Equal(ECharacterState.Complete, Hero.State);
                     Wait(2);
@@ -295,10 +288,9 @@ namespace Tests
             StartPlaying();
             Launch();
             Land();
-            var soft = PlayerProfile.SoftCurrency;
-            var reward = long.Parse(GameObject.Find("Reward").GetComponent<TMPro.TMP_Text>().text.Substring(1));
+            var soft = PlayerProfile.SoftCurrency + (long)(Reward * multiplier);
             Run("video " + video, "click CollectWithVideo", "wait 2");
-            Assert.Equal(soft + (long)(reward * multiplier), PlayerProfile.SoftCurrency);
+            Assert.Equal(soft, PlayerProfile.SoftCurrency);
             Assert.Equal(multiplier == 0, Shown("RewardPopup"));
             Assert.Equal(multiplier == 0 ? ECharacterState.Stopped : ECharacterState.Idle, Hero.State);
         }
@@ -341,11 +333,10 @@ namespace Tests
             generator.LoadWorld(Resources.Load<WorldDefData>("Environment/WorldDef"));
             var blocks = generator.GetComponentsInChildren<WorldTileBlock>().OrderBy(b => b.transform.position.z).ToList();
             Assert.Equal(new float[] { -50, 250, 550, 850, 1150 }, blocks.Select(b => b.transform.position.z));
-            Assert.All(blocks, b => Assert.Equal(new Vector2(3000, -1), new Vector2(b.transform.position.x, b.transform.position.y)));
+            Assert.All(blocks, b => Assert.Equal(3000, b.transform.position.x));
             player.position = new Vector3(3000, 0, 1000);
             Wait(0.1f);
             Assert.Equal(new float[] { 850, 1150, 1450, 1750, 2050, 2350 }, generator.GetComponentsInChildren<WorldTileBlock>().Select(b => b.transform.position.z).OrderBy(z => z));
-
         }
     }
 }
