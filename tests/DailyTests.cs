@@ -22,21 +22,11 @@ namespace Tests
         private static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         private static Transform Ball => ((GameObject)Object.FindObjectOfType<MiniGameMg1>().Get("ball")).transform;
         private static bool GuiShown => GUIManager.Instance.GUIRoot.activeSelf;
-        private static bool Badge => GameObject.Find("DailyBonus").transform.Find("NotificationSign").gameObject.activeSelf;
-        private static bool Shown(string popup) => GameObject.Find(popup + "Panel") != null;
         private static string Text(string popup, string name) => GameObject.Find(popup + "Panel").transform.Find(name).GetComponent<TMP_Text>().text;
-        private bool Tracked(string name) => Spil.Instance.TrackedEvents.Any(e => e.Name == name);
 
         /// <summary>A player past the tutorial; the cooldown's save holds the given last use, if any.</summary>
-        private void StartPlayer(long? lastUsed = null)
-        {
-            Start();
-            Run("wait 1", "accept", "wait 1");
-            PlayerProfile.CompleteTutorial(true);
-            Start();
-            if (lastUsed != null) File.WriteAllBytes(DataFile, BitConverter.GetBytes(lastUsed.Value));
-            Run("wait 1", "accept", "wait 1");
-        }
+        private void StartPlayer(long? lastUsed = null) =>
+            StartPastTutorial(beforeAccept: () => { if (lastUsed != null) File.WriteAllBytes(DataFile, BitConverter.GetBytes(lastUsed.Value)); });
 
         /// <summary>Opens the mini-game, drops the ball after the given swing and lets it land.</summary>
         private void Play(float swing)
@@ -51,10 +41,10 @@ namespace Tests
         public void The_daily_bonus_plays_the_mini_game_and_a_claim_pays_its_zone_and_starts_the_cooldown()
         {
             StartPlayer();
-            Assert.True(Badge);
+            Assert.True(Badge("DailyBonus"));
 
             Run("click DailyBonus");
-            Assert.True(Tracked("miniGameStart"));
+            Assert.True(Tracked("miniGameStart") > 0);
             Assert.False(GuiShown);
             var xs = new List<float>();
             for (var i = 0; i < 25; i++)
@@ -68,7 +58,7 @@ namespace Tests
             Wait(3);
             Assert.True(Ball.localPosition.y < -7);
 
-            Assert.True(Shown("DailyRewardPopUp"));
+            Assert.True(PopupShown("DailyRewardPopUp"));
             Assert.Equal("$250", Text("DailyRewardPopUp", "Reward"));
             Assert.Equal("$500", Text("DailyRewardPopUp", "RewardMultiplied"));
             var before = Now;
@@ -76,19 +66,19 @@ namespace Tests
             Assert.Equal(250, PlayerProfile.SoftCurrency);
             Assert.InRange(LastUsed, before, Now);
             Assert.True(GuiShown);
-            Assert.False(Shown("DailyRewardPopUp"));
+            Assert.False(PopupShown("DailyRewardPopUp"));
             Wait(0.1f);
-            Assert.False(Badge);
+            Assert.False(Badge("DailyBonus"));
 
             Run("click DailyBonus");
-            Assert.True(Shown("DailyRewardTimePopUp"));
+            Assert.True(PopupShown("DailyRewardTimePopUp"));
             Assert.StartsWith("23:59:5", Text("DailyRewardTimePopUp", "TimeLeft"));
             var shown = Text("DailyRewardTimePopUp", "TimeLeft");
             System.Threading.Thread.Sleep(1100); // the countdown follows the device clock
             Wait(0.1f);
             Assert.True(string.CompareOrdinal(Text("DailyRewardTimePopUp", "TimeLeft"), shown) < 0);
             Run("click Back");
-            Assert.False(Shown("DailyRewardTimePopUp"));
+            Assert.False(PopupShown("DailyRewardTimePopUp"));
             Assert.True(GuiShown);
         }
 
@@ -98,11 +88,11 @@ namespace Tests
         public void The_saved_last_use_decides_the_cooldown_and_the_time_left(long elapsed, bool available, string timeLeft)
         {
             StartPlayer(Now - elapsed);
-            Assert.Equal(available, Badge);
+            Assert.Equal(available, Badge("DailyBonus"));
 
             Run("click DailyBonus");
-            Assert.Equal(available, Tracked("miniGameStart"));
-            Assert.Equal(!available, Shown("DailyRewardTimePopUp"));
+            Assert.Equal(available, Tracked("miniGameStart") > 0);
+            Assert.Equal(!available, PopupShown("DailyRewardTimePopUp"));
             Assert.Equal(available, GameObject.Find("DropBall") != null);
             Assert.StartsWith(timeLeft, ((TMP_Text)Object.FindObjectOfType<DailyReward.DailyRewardTimePopUp>().Get("_timeText")).text);
         }
@@ -113,13 +103,13 @@ namespace Tests
             var used = Now - 1000;
             StartPlayer(used);
             Run("click DailyBonus", "video dismiss", "click GetItNow");
-            Assert.True(Shown("DailyRewardTimePopUp"));
-            Assert.False(Tracked("miniGameTimerSkip"));
+            Assert.True(PopupShown("DailyRewardTimePopUp"));
+            Assert.Equal(0, Tracked("miniGameTimerSkip"));
 
             Run("video close", "click GetItNow");
-            Assert.True(Tracked("miniGameTimerSkip"));
+            Assert.True(Tracked("miniGameTimerSkip") > 0);
             Assert.Equal(0, LastUsed);
-            Assert.False(Shown("DailyRewardTimePopUp"));
+            Assert.False(PopupShown("DailyRewardTimePopUp"));
             Run("tap");
             Wait(3);
             Run("click Claim");
@@ -168,7 +158,7 @@ namespace Tests
             Assert.InRange(LastUsed, before, Now);
 
             Run("click DailyBonus");
-            Assert.True(Shown("DailyRewardTimePopUp"));
+            Assert.True(PopupShown("DailyRewardTimePopUp"));
         }
 
         [Theory]

@@ -71,12 +71,34 @@ namespace Tests
             }
         }
 
-        /// <summary>Starts the player and accepts the privacy policy, as on a first start.</summary>
-        protected void StartGame()
+        /// <summary>Starts the player and accepts the privacy policy, as at every start.</summary>
+        protected void StartGame(Action beforeAccept = null)
         {
             Start();
+            beforeAccept?.Invoke();
             Run("accept", "wait 1");
         }
+
+        /// <summary>
+        /// A player past the first-run tutorial: a first start whose profile the game's own call
+        /// marks done (and the given change makes), then a new start.
+        /// </summary>
+        protected void StartPastTutorial(Action changeProfile = null, Action beforeAccept = null)
+        {
+            StartGame();
+            PlayerControl.PlayerProfile.CompleteTutorial(true);
+            changeProfile?.Invoke();
+            StartGame(beforeAccept);
+        }
+
+        protected static bool Badge(string button) =>
+            UnityEngine.Object.FindObjectsOfType(typeof(UnityEngine.UI.Button), true).Cast<UnityEngine.UI.Button>().First(b => b.name == button)
+                .GetComponentInChildren<UI.Notification.NotificationSign>(true).gameObject.activeSelf;
+
+        protected static bool PopupShown(string popup) =>
+            UnityEngine.Object.FindObjectsOfType<DoozyUI.UIElement>().Any(e => e.transform.parent.name == popup);
+
+        protected static int Tracked(string name) => SpilGames.Unity.Spil.Instance.TrackedEvents.Count(e => e.Name == name);
 
         protected void Run(params string[] commands)
         {

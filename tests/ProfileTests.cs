@@ -21,22 +21,6 @@ namespace Tests
     {
         private static bool SignedIn => NPBinding.GameServices.LocalUser.IsAuthenticated;
 
-        /// <summary>A start of the player up to the game scene (the splash takes a frame to ask for the privacy answer).</summary>
-        private void Begin(System.Action beforeAccept = null)
-        {
-            Start();
-            Run("wait 0");
-            beforeAccept?.Invoke();
-            Run("accept", "wait 1");
-        }
-
-        /// <summary>Writes a profile with the tutorial done, then starts again.</summary>
-        private void StartPastTutorial(System.Action beforeAccept = null)
-        {
-            Begin();
-            PlayerProfile.CompleteTutorial(true);
-            Begin(beforeAccept);
-        }
 
         /// <summary>The line of the host's state or buttons output that starts with the given word.</summary>
         private string Line(string command, string start)
@@ -58,7 +42,7 @@ namespace Tests
         {
             var redZones = 0;
             using var counting = Character.InRedZone.Subscribe(_ => redZones++);
-            Begin();
+            StartGame();
             var refs = (TutorialUIRefs)TutorialManager.Instance.Get("_tutorialUIRefs");
             Assert.Equal("screens: Header", Line("state", "screens:"));
 
@@ -84,14 +68,14 @@ namespace Tests
             Assert.Equal(1, PlayerProfile.GetUpgradeLevel("speed"));
             Assert.Contains("BrandingScreen", Line("state", "screens:"));
 
-            Begin();
+            StartGame();
             Assert.False(TutorialManager.Instance.Running);
         }
 
         [Fact]
         public void The_tutorial_launch_ignores_upgrades_and_tops_gold_up_to_the_upgrade_price()
         {
-            Begin();
+            StartGame();
             for (var i = 0; i < 5; i++) PlayerProfile.UpgradeAbility("speed");
             // Launch at the tip, a tap while climbing, a throw at each of the two tips, landing.
             Run("wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 5", "tap", "wait 20");
@@ -131,7 +115,7 @@ namespace Tests
         [InlineData(ECharacterState.Launch, true)]
         public void No_pause_while_waiting_stopped_or_in_the_tutorial(ECharacterState state, bool tutorial)
         {
-            if (tutorial) Begin();
+            if (tutorial) StartGame();
             else StartPastTutorial();
             Run(tutorial ? "wait 6" : "wait 0", state == ECharacterState.Idle ? "wait 0" : "tap", state == ECharacterState.Stopped ? "wait 25" : "wait 2");
             Assert.Equal(state, Character.Instance.State);
@@ -146,7 +130,7 @@ namespace Tests
         [Fact]
         public void Auto_login_syncs_the_cloud_and_reports_counters_as_steps_of_achievements()
         {
-            Begin(() =>
+            StartGame(() =>
             {
                 NPBinding.CloudServices.SetLong("highScore", 500);
                 NPBinding.GameServices.SetNoOfStepsForCompletingAchievement("LaunchCount", 4);
@@ -188,14 +172,14 @@ namespace Tests
             StartPastTutorial();
             Run("click SettingsButton", "wait 1", "click SignOut", "wait 0.1");
 
-            Begin();
+            StartGame();
             Assert.True(MobileNativePopups.IsDialogOpen);
             Assert.False(SignedIn || PlayerProfile.IsReady);
             Run(yes ? "dialog yes" : "dialog no", "wait 0.1");
             Assert.Equal(yes, SignedIn);
             Assert.True(PlayerProfile.IsReady);
 
-            Begin();
+            StartGame();
             Assert.False(MobileNativePopups.IsDialogOpen);
             Assert.Equal(yes, SignedIn);
             Assert.True(PlayerProfile.IsReady);
@@ -204,7 +188,7 @@ namespace Tests
         [Fact]
         public void Unreachable_servers_leave_the_profile_ready_then_achievements_and_cloud_retry()
         {
-            StartPastTutorial(() => NPBinding.GameServices.ServersReachable = false);
+            StartPastTutorial(beforeAccept: () => NPBinding.GameServices.ServersReachable = false);
             Run("tap", "wait 1");
             Assert.True(SignedIn && PlayerProfile.IsReady);
             Assert.False(NPBinding.CloudServices.IsInitialised());
@@ -230,7 +214,7 @@ namespace Tests
             var (best, soft) = (PlayerProfile.HighScore, PlayerProfile.SoftCurrency);
             Assert.True(best > 0 && soft > 0);
 
-            Begin();
+            StartGame();
 
             Assert.Equal((best, soft, 1L, true), (PlayerProfile.HighScore, PlayerProfile.SoftCurrency, PlayerProfile.LaunchCount, PlayerProfile.TutorialCompleted));
             Assert.Equal(0, PlayerPrefs.GetInt("AutoLogin_ShouldAutoLog", 1));
@@ -247,7 +231,7 @@ namespace Tests
             if (corrupt) File.WriteAllText(PlayerProfile.FullPath, "not a profile");
             else PlayerProfile.ClearProfile();
 
-            Begin();
+            StartGame();
 
             Assert.Equal((0L, false), (PlayerProfile.SoftCurrency, PlayerProfile.TutorialCompleted));
             Assert.True(TutorialManager.Instance.Running);

@@ -48,19 +48,18 @@ namespace Tests
             Run("tap");
         }
 
-        private static bool Shown(string popup) => Object.FindObjectsOfType<UIElement>().Any(e => e.transform.parent.name == popup);
 
         private static bool Branding => (bool)GUIManager.Instance.BrandingScreen.Get("ActiveNow");
 
         /// <summary>Runs until the reward popup shows, taking any new skin offered on the way.</summary>
         private void Land()
         {
-            for (var i = 0; i < 200 && !Shown("RewardPopup"); i++)
+            for (var i = 0; i < 200 && !PopupShown("RewardPopup"); i++)
             {
                 Wait(0.25f);
-                if (Shown("NewSkinPopUp")) Run("click SelectNewSkin");
+                if (PopupShown("NewSkinPopUp")) Run("click SelectNewSkin");
             }
-            Assert.True(Shown("RewardPopup"));
+            Assert.True(PopupShown("RewardPopup"));
         }
 
         private static long Reward => long.Parse(GameObject.Find("Reward").GetComponent<TMPro.TMP_Text>().text.Substring(1));
@@ -291,7 +290,7 @@ namespace Tests
             var soft = PlayerProfile.SoftCurrency + (long)(Reward * multiplier);
             Run("video " + video, "click CollectWithVideo", "wait 2");
             Assert.Equal(soft, PlayerProfile.SoftCurrency);
-            Assert.Equal(multiplier == 0, Shown("RewardPopup"));
+            Assert.Equal(multiplier == 0, PopupShown("RewardPopup"));
             Assert.Equal(multiplier == 0 ? ECharacterState.Stopped : ECharacterState.Idle, Hero.State);
         }
 

@@ -22,18 +22,9 @@ namespace Tests
         private static T Part<T>(string name) where T : Component =>
             Object.FindObjectsOfType(typeof(T), true).Cast<T>().First(c => c.name == name);
 
-        private static bool Badge(string button) => Part<Button>(button).GetComponentInChildren<NotificationSign>(true).gameObject.activeSelf;
 
         private static string Text(Component pointer) => ((TMPro.TMP_Text)pointer.Get("textObject")).text;
 
-        /// <summary>A profile past the first-run tutorial, with the given soft currency, started again.</summary>
-        private void StartPastTutorial(long soft = 0)
-        {
-            StartGame();
-            PlayerProfile.CompleteTutorial(true);
-            PlayerProfile.AddSoftCurrency(soft);
-            StartGame();
-        }
 
         [Fact]
         public void Progress_bar_fills_with_the_run_and_points_at_the_best_distance()
@@ -72,7 +63,7 @@ namespace Tests
         [Fact]
         public void Ability_and_gift_badges_follow_prices_and_the_chosen_tab()
         {
-            StartPastTutorial(200);
+            StartPastTutorial(() => PlayerProfile.AddSoftCurrency(200));
             Assert.False(Badge("SpeedTab"));
             Assert.True(Badge("BombsTab"));
 
@@ -156,7 +147,7 @@ namespace Tests
         [Fact]
         public void Upgrade_mask_lets_touches_through_its_hole_only_and_its_arrow_bobs()
         {
-            StartPastTutorial(200);
+            StartPastTutorial(() => PlayerProfile.AddSoftCurrency(200));
             var mask = Part<ImageForHoleRaycast>("UpgradeMask");
             var arrow = (RectTransform)mask.GetComponentInChildren<TutorialArrow>(true).transform;
             var home = arrow.anchoredPosition.y;

@@ -14,21 +14,9 @@ namespace Tests
     /// <summary>The shop, the VIP subscription screen, the settings screen and the store behind them.</summary>
     public class ShopTests : GameTest
     {
-        /// <summary>A start on the kept save folder: the splash takes a frame to ask, then the policy is accepted.</summary>
-        private void Launch(params string[] beforeAccept)
-        {
-            Start();
-            Run(beforeAccept);
-            Run("wait 0.1", "accept", "wait 1");
-        }
+        /// <summary>A start on the kept save folder, with the given commands typed on the splash.</summary>
+        private void Launch(params string[] beforeAccept) => StartGame(() => Run(beforeAccept));
 
-        /// <summary>A first start, the tutorial marked done by the game's own call, then a second start.</summary>
-        private void StartPastTutorial(params string[] beforeAccept)
-        {
-            Launch();
-            PlayerProfile.CompleteTutorial(true);
-            Launch(beforeAccept);
-        }
 
         /// <summary>A touch that must reach its button.</summary>
         private void Click(params string[] names)
@@ -56,20 +44,19 @@ namespace Tests
 
         private static PanelBG ShopPanel() => (PanelBG)GUIManager.Instance.ShopScreen.Get("PanelBG");
 
-        private static GameObject Badge(string button) => GameObject.Find(button).transform.Find("NotificationSign").gameObject;
 
         [Fact]
         public void Shop_shows_store_prices_and_an_unpaid_purchase_grants_nothing()
         {
             StartPastTutorial();
-            Assert.True(Badge("ShopButton").activeSelf);
+            Assert.True(Badge("ShopButton"));
             Assert.DoesNotContain("BunchOfGems", Buttons());
 
             Click("ShopButton");
             Assert.True(Shown(GUIManager.Instance.ShopScreen));
             Assert.False(Shown(GUIManager.Instance.HeaderScreen));
             Assert.DoesNotContain("DailyBonus", Buttons());
-            Assert.False(Badge("ShopButton").activeSelf);
+            Assert.False(Badge("ShopButton"));
             Assert.Equal(new[] { "1.99USD", "4.99USD", "9.99USD", "2.99USD" }, new[] { "bunchOfGemsPrice", "stackOfGemsPrice", "mountainOfGemsPrice", "noAdsPrice" }.Select(Text));
             Assert.Equal(new[] { "50", "150", "500" }, new[] { "bunchOfGemsHardCurrency", "stackOfGemsHardCurrency", "mountainOfGemsHardCurrency" }.Select(Text));
 
@@ -85,7 +72,7 @@ namespace Tests
             Assert.Contains("DailyBonus", Buttons());
 
             Launch();
-            Assert.False(Badge("ShopButton").activeSelf);
+            Assert.False(Badge("ShopButton"));
         }
 
         [Fact]
@@ -163,7 +150,7 @@ namespace Tests
         [Fact]
         public void Prices_fill_in_once_the_store_initialises_after_going_online()
         {
-            StartPastTutorial("online off");
+            StartPastTutorial(beforeAccept: () => Run("online off"));
             Assert.Equal("", Text("bunchOfGemsPrice"));
             Assert.Equal("50", Text("bunchOfGemsHardCurrency"));
 

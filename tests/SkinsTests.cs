@@ -15,25 +15,12 @@ namespace Tests
     public class SkinsTests : GameTest
     {
         /// <summary>A profile past the tutorial holding the given gems, started again.</summary>
-        private void StartPlayer(long gems)
-        {
-            Begin();
-            PlayerProfile.CompleteTutorial(true);
-            PlayerProfile.AddHardCurrency(gems);
-            Begin();
-        }
-
-        private void Begin()
-        {
-            Start();
-            Run("wait 1", "accept", "wait 2");
-        }
+        private void StartPlayer(long gems) => StartPastTutorial(() => PlayerProfile.AddHardCurrency(gems));
 
         private static SkinItem[] Tiles() => Object.FindObjectsOfType<SkinItem>().OrderBy(t => t.transform.GetSiblingIndex()).ToArray();
 
         private static bool Active(Component c, string child) => c.transform.Find(child).gameObject.activeSelf;
 
-        private static bool Shown(string popup) => Object.FindObjectsOfType<DoozyUI.UIElement>().Any(e => e.transform.parent.name == popup);
 
         private static bool Unlocked(string id) => PlayerProfile.HasUnlockedSkin(id);
 
@@ -100,15 +87,15 @@ namespace Tests
 
             Assert.True(Unlocked("red"));
             Assert.Contains(Spil.Instance.TrackedEvents, e => e.Name == "skinUnlock");
-            Assert.True(Shown("NewSkinPopUp"));
+            Assert.True(PopupShown("NewSkinPopUp"));
             Assert.Equal("50m REACHED!", GameObject.Find("UnlockText").GetComponent<TMPro.TMP_Text>().text);
             Wait(5);
-            Assert.False(Shown("RewardPopup"));
+            Assert.False(PopupShown("RewardPopup"));
 
             Run("click SelectNewSkin", "wait 2");
             Assert.Equal("red", PlayerProfile.CurrentSkin);
-            Assert.False(Shown("NewSkinPopUp"));
-            Assert.True(Shown("RewardPopup"));
+            Assert.False(PopupShown("NewSkinPopUp"));
+            Assert.True(PopupShown("RewardPopup"));
         }
 
         [Fact]
@@ -121,14 +108,14 @@ namespace Tests
             Assert.Equal(new[] { "blue", "classic", "random", "red" }, PlayerProfile.UnlockedSkins.OrderBy(s => s));
             Run("click SelectNewSkin");
             Assert.Equal("red", PlayerProfile.CurrentSkin);
-            Assert.True(Shown("NewSkinPopUp"));
+            Assert.True(PopupShown("NewSkinPopUp"));
             Run("click SelectNewSkin");
             Assert.Equal("blue", PlayerProfile.CurrentSkin);
-            Assert.False(Shown("NewSkinPopUp"));
+            Assert.False(PopupShown("NewSkinPopUp"));
 
             PlayerProfile.NewScore.Fire(1499);
             Run("wait 1");
-            Assert.False(Unlocked("gold") || Shown("NewSkinPopUp"));
+            Assert.False(Unlocked("gold") || PopupShown("NewSkinPopUp"));
         }
 
         [Fact]
@@ -140,7 +127,7 @@ namespace Tests
             Run("wait 1");
 
             Assert.True(Unlocked("red"));
-            Assert.False(Shown("NewSkinPopUp"));
+            Assert.False(PopupShown("NewSkinPopUp"));
         }
 
         [Fact]

@@ -23,19 +23,7 @@ namespace Tests
     public class UpgradeAndAdsTests : GameTest
     {
         /// <summary>A player past the first-run tutorial, with the given balance.</summary>
-        private void StartPlayed(long soft = 0)
-        {
-            Restart();
-            PlayerProfile.CompleteTutorial(true);
-            PlayerProfile.AddSoftCurrency(soft);
-            Restart();
-        }
-
-        private void Restart()
-        {
-            Start();
-            Run("wait 1", "accept", "wait 2");
-        }
+        private void StartPlayed(long soft = 0) => StartPastTutorial(() => PlayerProfile.AddSoftCurrency(soft));
 
         private static T Find<T>(string name) where T : Component =>
             Object.FindObjectsOfType(typeof(T), true).Cast<T>().First(c => c.name == name);
@@ -45,9 +33,7 @@ namespace Tests
 
         private static bool Shown(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
 
-        private static bool Badge(string tab) => Find<Button>(tab).GetComponentInChildren<NotificationSign>(true).gameObject.activeSelf;
 
-        private static int Tracked(string name) => Spil.Instance.TrackedEvents.Count(e => e.Name == name);
 
         /// <summary>What the game fires once a collected reward has been put away.</summary>
         private void ResetRun()
@@ -82,7 +68,7 @@ namespace Tests
             Assert.False(Badge("BombsTab"));
             Assert.False(Find<Button>("Upgrade").interactable);
 
-            Restart();
+            StartGame();
             Assert.Equal((1, 1), (PlayerProfile.GetUpgradeLevel("speed"), PlayerProfile.GetUpgradeLevel("bouncing")));
             Run("tap", "wait 1");
             Assert.Equal(35f * 1.05f, (float)Character.Instance.Get("launchPower"), 3);
@@ -190,13 +176,13 @@ namespace Tests
         [Fact]
         public void The_banner_shows_from_the_set_launch_count_on_and_the_cancel_button_hides_it()
         {
-            Restart();
+            StartGame();
             Run("click BannerBtn");
-            Restart();
+            StartGame();
             Run("click BannerBtn");
             Assert.False(Spil.Instance.BannerRequested);
 
-            Restart();
+            StartGame();
             Run("click BannerBtn");
             Assert.True(Spil.Instance.BannerShown);
             Run("click BannerCancelBtn");
@@ -229,7 +215,7 @@ namespace Tests
             StartPlayed();
             if (noAds) PlayerProfile.ChangeAdsStatus(AdsDisplayStatus.HideIntrusive);
             else PlayerProfile.SetSubscriptionStatus(SubscriptionStatus.Purchased, true);
-            Restart();
+            StartGame();
             Run("click BannerBtn", "wait 30");
             for (var i = 0; i < 5; i++) AdmobManager.DoInterstitial();
             Assert.False(Spil.Instance.BannerShown || Spil.Instance.BannerRequested);
@@ -261,13 +247,13 @@ namespace Tests
             StartPlayed();
             SROptions.Current.AddSoftCurrency();
             SROptions.Current.AddHardCurrency();
-            Restart();
+            StartGame();
             Assert.Equal((100000L, 100L), (PlayerProfile.SoftCurrency, PlayerProfile.HardCurrency));
 
             Assert.Equal(2, PlayerPrefs.GetInt("admob_GameSession"));
             SROptions.Current.ClearPlayerPrefs();
             Assert.False(PlayerPrefs.HasKey("admob_GameSession"));
-            Restart();
+            StartGame();
             Assert.Equal(0, PlayerPrefs.GetInt("admob_GameSession"));
 
             BugReportScreenshotUtil.ScreenshotData = null;

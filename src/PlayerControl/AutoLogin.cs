@@ -58,7 +58,11 @@ namespace PlayerControl
             if (!ShouldAutoLogin)
             {
                 // Auto-login turned off by a failed login or a sign-out: the popup asks once.
-                if (!PopupRequestedPreviosly) { UI.AutoLoginPopup.ShowRequest.Fire(); yield break; }
+                if (!PopupRequestedPreviosly)
+                {
+                    UI.AutoLoginPopup.ShowRequest.Fire();
+                    yield break;
+                }
                 PlayerProfile.SetProfileReady();
                 yield break;
             }
