@@ -10,9 +10,6 @@ namespace UnityEditor.Events
         public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call) =>
             unityEvent.AddPersistentCall(call, false);
 
-        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call) =>
-            unityEvent.AddPersistentCall(call, true);
-
         // A method without parameters on an event of any kind; it is called without the argument.
         public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) =>
             unityEvent.AddPersistentCall(call, false);

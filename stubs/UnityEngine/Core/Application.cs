@@ -5,9 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-
-    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application
     {
@@ -26,22 +24,10 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
-        public static bool isPlaying => true;
-
-        public static bool isMobilePlatform => true;
-
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-
         public static string identifier => "com.example.game";
-
-        public static string version => "1.0";
-
-        public static int targetFrameRate { get; set; } = -1;
 
         /// <summary>No browser here: the link is logged.</summary>
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-
-        public static void Quit() => Debug.Log("Application.Quit");
 
         internal static void Log(string message, string stackTrace, LogType type) => logMessageReceived?.Invoke(message, stackTrace, type);
     }
@@ -52,59 +38,28 @@ namespace UnityEngine
         public static int width { get; set; } = 1080;
 
         public static int height { get; set; } = 1920;
-
-        public static float dpi => 420f;
     }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier =>
             ((uint)Environment.MachineName.GetHashCode()).ToString("x8") + "-device";
-
-        public static string deviceModel => "Console";
-
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Application.Log(Text(message), "", LogType.Log);
 
-        public static void Log(object message, Object context) => Log(message);
-
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-
         public static void LogWarning(object message) => Application.Log(Text(message), "", LogType.Warning);
-
-        public static void LogWarning(object message, Object context) => LogWarning(message);
 
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 
         public static void LogError(object message) => Application.Log(Text(message), Environment.StackTrace, LogType.Error);
 
-        public static void LogError(object message, Object context) => LogError(message);
-
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
         public static void LogException(Exception exception) =>
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
-
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition) Application.Log("Assertion failed" + (message == null ? "" : ": " + message), Environment.StackTrace, LogType.Assert);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f)
-        {
-        }
 
         private static string Text(object message) => message == null ? "Null" : message.ToString();
     }

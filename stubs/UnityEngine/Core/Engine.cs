@@ -16,7 +16,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<ScriptableObject> ScriptableObjects = new List<ScriptableObject>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
-        internal static readonly HashSet<MonoBehaviour> Invokers = new HashSet<MonoBehaviour>();
 
         private static readonly List<Component> Live = new List<Component>();
         private static readonly List<Component> PendingStart = new List<Component>();
@@ -77,7 +76,6 @@ namespace UnityEngine
             Objects.Clear();
             ScriptableObjects.Clear();
             Coroutines.Clear();
-            Invokers.Clear();
             Live.Clear();
             PendingStart.Clear();
             DestroyQueue.Clear();
@@ -125,10 +123,6 @@ namespace UnityEngine
                 if (c.updateCall != null && Runs(c)) Call(c.updateCall);
             }
             StepCoroutines(Coroutine.Phase.Update);
-            foreach (var m in Invokers.ToArray())
-            {
-                if (m.destroyed || !m.RunInvokes()) Invokers.Remove(m);
-            }
             foreach (var c in Live.ToArray())
             {
                 if (c.lateUpdateCall != null && Runs(c)) Call(c.lateUpdateCall);

@@ -3,12 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
@@ -46,10 +43,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-
-        public GameObject gameObject => this;
-
-        public Scene scene => new Scene(sceneHandle);
 
         public bool activeSelf => activeSelfValue;
 
@@ -103,37 +96,16 @@ namespace UnityEngine
             components.Add(component);
         }
 
-        internal void ReplaceTransform(Transform transform)
-        {
-            components[components.IndexOf(_transform)] = transform;
-            transform.gameObject = this;
-            _transform = transform;
-        }
-
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type) =>
             components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
 
-        public Component GetComponent(string type) =>
-            components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-
-        public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) =>
-            Descendants(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
@@ -172,42 +144,17 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        /// <summary>Calls the named method, private ones too, on every component of this object.</summary>
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        /// <summary>Calls the named method, private ones too, on every component of this object (the physics messages).</summary>
+        internal void SendMessage(string methodName, object value)
         {
-            var received = false;
             foreach (var component in components.ToArray())
             {
-                if (component.destroyed) continue;
-                received |= Messages.Send(component, methodName, value);
+                if (!component.destroyed) Messages.Send(component, methodName, value);
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var g in Descendants(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name) =>
             Engine.Objects.FirstOrDefault(g => !g.destroyed && !g.isAsset && g.activeInHierarchy && g.name == name);
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) =>
-            Engine.Objects.FirstOrDefault(g => !g.destroyed && !g.isAsset && g.activeInHierarchy && g.tag == tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.Objects.Where(g => !g.destroyed && !g.isAsset && g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     /// <summary>Message methods found by name on the class and its bases, private ones too.</summary>
@@ -228,16 +175,14 @@ namespace UnityEngine
             return Cache[(type, name)] = list.ToArray();
         }
 
-        internal static bool Send(Object target, string name, object value)
+        internal static void Send(Object target, string name, object value)
         {
             var methods = Find(target.GetType(), name);
             var method = methods.FirstOrDefault(m => m.GetParameters().Length == 1 &&
                                                      (value == null ? !m.GetParameters()[0].ParameterType.IsValueType
                                                                     : m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
                          ?? methods.FirstOrDefault(m => m.GetParameters().Length == 0);
-            if (method == null) return false;
-            Invoke(target, method, method.GetParameters().Length == 1 ? new[] { value } : null);
-            return true;
+            if (method != null) Invoke(target, method, method.GetParameters().Length == 1 ? new[] { value } : null);
         }
 
         /// <summary>Invokes a message; an exception is logged and the frame goes on, as in Unity.</summary>

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         private static int _nextId;
@@ -15,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] internal bool destroyed;
         [NonSerialized] private readonly int _id = ++_nextId;
         [NonSerialized] private string _name = "";
-        [NonSerialized] public HideFlags hideFlags;
 
         public virtual string name
         {
@@ -72,23 +69,14 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Cloner.Instantiate(original, parent, null, null, worldPositionStays);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Cloner.Instantiate(original, null, position, rotation, true);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Cloner.Instantiate(original, parent, position, rotation, true);
-
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, null, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, null, null, false);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
         public static Object FindObjectOfType(Type type) => Find(type, false).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T), false).Cast<T>().ToArray();
-
-        public static Object[] FindObjectsOfType(Type type) => Find(type, false).ToArray();
 
         public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Find(type, includeInactive).ToArray();
 

@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -33,9 +29,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException(string message) : base(message)
-        {
-        }
     }
 
     /// <summary>A text file of the Resources folder (here: the JSON file at the asset's path).</summary>
@@ -70,8 +63,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path) => Load(path, typeof(Object));
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             var key = Key(path);
@@ -94,12 +85,6 @@ namespace UnityEngine
             return Loaded[key] = asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var prefix = Key(path).TrimEnd('/') + "/";
-            return Registered.Where(r => r.Key.StartsWith(prefix)).Select(r => r.Value).OfType<T>().ToArray();
-        }
-
         /// <summary>The asset is ready on the next frame.</summary>
         public static ResourceRequest LoadAsync(string path, Type type)
         {
@@ -107,10 +92,6 @@ namespace UnityEngine
             SceneManagement.SceneManager.Defer(request.Complete);
             return request;
         }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
 
         public static AsyncOperation UnloadUnusedAssets()
         {
@@ -190,11 +171,6 @@ namespace UnityEngine
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
         };
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint) =>
-            JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 

@@ -29,22 +29,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => handle == Engine.DontDestroyOnLoadScene ? "DontDestroyOnLoad" : Info?.Name;
 
-        public int buildIndex => Info?.BuildIndex ?? -1;
-
-        public bool isLoaded => Info != null;
-
-        public bool IsValid() => Info != null || handle == Engine.DontDestroyOnLoadScene;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var h = handle;
-            return Engine.Objects.Where(g => !g.destroyed && !g.isAsset && g.transform.parent == null && g.sceneHandle == h).ToArray();
-        }
-
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
-
         public override bool Equals(object obj) => obj is Scene s && s.handle == handle;
 
         public override int GetHashCode() => handle;
@@ -55,7 +39,6 @@ namespace UnityEngine.SceneManagement
         internal sealed class Loaded
         {
             public int Handle;
-            public int BuildIndex;
             public string Name;
         }
 
@@ -90,15 +73,7 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => LoadedScenes.Count;
 
-        public static int sceneCountInBuildSettings => Build.Count;
-
-        public static Scene GetActiveScene() => new Scene(_activeHandle);
-
         public static Scene GetSceneAt(int index) => new Scene(LoadedScenes[index].Handle);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneBuildIndex, mode);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
             Queue(Build.FirstOrDefault(e => e.BuildIndex == sceneBuildIndex), sceneBuildIndex.ToString(), mode);
@@ -140,12 +115,11 @@ namespace UnityEngine.SceneManagement
                 Engine.UnloadScene(0);
                 LoadedScenes.Clear();
             }
-            var loaded = new Loaded { Handle = _nextHandle++, BuildIndex = entry.BuildIndex, Name = entry.Name };
+            var loaded = new Loaded { Handle = _nextHandle++, Name = entry.Name };
             LoadedScenes.Add(loaded);
             if (mode == LoadSceneMode.Single)
             {
                 _activeHandle = loaded.Handle;
-                Time.levelLoadTime = Time.time;
             }
             Engine.CurrentScene = loaded.Handle;
             using (Engine.Suspend())

@@ -25,23 +25,13 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime => _unscaledDeltaTime;
 
-        public static float smoothDeltaTime => _deltaTime;
-
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-
         public static float time => _inFixedStep ? fixedTime : frameTime;
 
         public static float fixedTime { get; private set; }
 
-        public static float unscaledTime { get; private set; }
-
         public static float realtimeSinceStartup { get; private set; }
 
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-
         public static int frameCount { get; private set; }
-
-        internal static float levelLoadTime;
 
         private static float frameTime;
 
@@ -51,7 +41,7 @@ namespace UnityEngine
             _deltaTime = _unscaledDeltaTime = _fixedAccumulator = 0f;
             _inFixedStep = false;
             fixedDeltaTime = 0.02f;
-            fixedTime = unscaledTime = realtimeSinceStartup = frameTime = levelLoadTime = 0f;
+            fixedTime = realtimeSinceStartup = frameTime = 0f;
             frameCount = 0;
         }
 
@@ -60,7 +50,6 @@ namespace UnityEngine
             frameCount++;
             _unscaledDeltaTime = step;
             _deltaTime = Mathf.Min(step, maximumDeltaTime) * _timeScale;
-            unscaledTime += step;
             realtimeSinceStartup += step;
             frameTime += _deltaTime;
             _fixedAccumulator += _deltaTime;

@@ -17,8 +17,6 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        [NonSerialized] public bool hasChanged;
-
         internal void CopyFrom(Transform other)
         {
             localPosition = other.localPosition;
@@ -43,45 +41,21 @@ namespace UnityEngine
         public Vector3 position
         {
             get => parentValue == null ? localPosition : parentValue.TransformPoint(localPosition);
-            set { localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value); hasChanged = true; }
+            set => localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
             get => parentValue == null ? localRotation : parentValue.rotation * localRotation;
-            set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; hasChanged = true; }
+            set => localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
 
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
-
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
 
         public Vector3 localEulerAngles
         {
             get => localRotation.eulerAngles;
             set => localRotation = Quaternion.Euler(value);
-        }
-
-        public Vector3 forward
-        {
-            get => rotation * Vector3.forward;
-            set => rotation = Quaternion.LookRotation(value);
-        }
-
-        public Vector3 right
-        {
-            get => rotation * Vector3.right;
-            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
-        }
-
-        public Vector3 up
-        {
-            get => rotation * Vector3.up;
-            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
         }
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
@@ -94,12 +68,6 @@ namespace UnityEngine
         }
 
         private static float Div(float a, float b) => Mathf.Abs(b) < 1e-9f ? 0f : a / b;
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public Vector3 TransformVector(Vector3 vector) => rotation * Vector3.Scale(lossyScale, vector);
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -122,12 +90,6 @@ namespace UnityEngine
             }
             if (p != null) Engine.MoveToScene(gameObject, p.gameObject.sceneHandle);
             Engine.ApplyActivation(before);
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
         }
 
         public Transform GetChild(int index) => children[index];
@@ -161,16 +123,7 @@ namespace UnityEngine
             parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToArray()) child.SetParent(null, true);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 
@@ -186,11 +139,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
     }
@@ -231,12 +179,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(anchoredPosition.x, anchoredPosition.y, localPosition.z);
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
-        }
-
         public Rect rect
         {
             get
@@ -245,15 +187,6 @@ namespace UnityEngine
                 var size = sizeDelta + Vector2.Scale(anchorMax - anchorMin, new Vector2(pr.width, pr.height));
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            var pr = ParentRect;
-            var i = (int)axis;
-            var s = sizeDelta;
-            s[i] = size - (anchorMax[i] - anchorMin[i]) * (i == 0 ? pr.width : pr.height);
-            sizeDelta = s;
         }
 
         /// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
@@ -265,7 +198,5 @@ namespace UnityEngine
             fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-
-        public enum Axis { Horizontal = 0, Vertical = 1 }
     }
 }

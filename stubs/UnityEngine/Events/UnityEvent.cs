@@ -41,8 +41,6 @@ namespace UnityEngine.Events
 
         protected void RemoveCall(Delegate call) => _runtimeCalls?.RemoveAll(c => c.Equals(call));
 
-        public void RemoveAllListeners() => _runtimeCalls?.Clear();
-
         // The calls to make now: persistent ones first (as UnityAction, or as argumentType when they
         // take the event's argument), then runtime ones. Calls on destroyed objects are skipped.
         protected List<Delegate> PrepareInvoke(Type argumentType)
@@ -88,10 +86,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => AddCall(call);
-
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in PrepareInvoke(typeof(UnityAction<T0>)))

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public PhysicMaterial material { get; set; }
 
         // The nearest Rigidbody up the parent chain, the collider's own object included.
         public Rigidbody attachedRigidbody

@@ -97,20 +97,12 @@ namespace UnityEngine
                     }
                     var contact = new Contact { A = a.Collider, B = b.Collider, BodyA = a.Body, BodyB = b.Body, Trigger = trigger };
                     contact.Point = (Vector3.Max(a.Min, b.Min) + Vector3.Min(a.Max, b.Max)) * 0.5f;
-                    Separate(a, b, 3, dynA, dynB, out contact.Normal);
+                    Separate(a, b, 3, dynA, dynB);
                     current[key] = contact;
                     events.Add((contact, !_contacts.ContainsKey(key)));
                 }
             }
 
-            var ended = new List<Contact>();
-            foreach (var old in _contacts)
-            {
-                if (!old.Value.Trigger && !current.ContainsKey(old.Key))
-                {
-                    ended.Add(old.Value);
-                }
-            }
             _contacts = current;
 
             foreach (var (c, first) in events)
@@ -124,14 +116,9 @@ namespace UnityEngine
                 else
                 {
                     string name = first ? "OnCollisionEnter" : "OnCollisionStay";
-                    Send(c.A, c.BodyA, name, new Collision(c.B, c.BodyB, new ContactPoint(c.Point, c.Normal)));
-                    Send(c.B, c.BodyB, name, new Collision(c.A, c.BodyA, new ContactPoint(c.Point, -c.Normal)));
+                    Send(c.A, c.BodyA, name, new Collision(c.B, new ContactPoint(c.Point)));
+                    Send(c.B, c.BodyB, name, new Collision(c.A, new ContactPoint(c.Point)));
                 }
-            }
-            foreach (var c in ended)
-            {
-                Send(c.A, c.BodyA, "OnCollisionExit", new Collision(c.B, c.BodyB, null));
-                Send(c.B, c.BodyB, "OnCollisionExit", new Collision(c.A, c.BodyA, null));
             }
         }
 
@@ -169,8 +156,12 @@ namespace UnityEngine
             }
         }
 
-        internal static void Separate(Shape a, Shape b, int axes, bool dynA, bool dynB, out Vector3 normal)
+        internal static void Separate(Shape a, Shape b, int axes, bool dynA, bool dynB)
         {
+            if (a.Trigger || b.Trigger)
+            {
+                return;
+            }
             // Axis of least overlap; normal points from b towards a.
             int axis = 0;
             float depth = float.MaxValue;
@@ -183,12 +174,8 @@ namespace UnityEngine
                     axis = k;
                 }
             }
-            normal = Vector3.zero;
+            var normal = Vector3.zero;
             normal[axis] = a.Min[axis] + a.Max[axis] < b.Min[axis] + b.Max[axis] ? -1f : 1f;
-            if (a.Trigger || b.Trigger)
-            {
-                return;
-            }
             float share = dynA && dynB ? 0.5f : 1f;
             if (dynA)
             {
@@ -222,11 +209,11 @@ namespace UnityEngine
             var go = self.gameObject;
             if (go.activeInHierarchy)
             {
-                go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                go.SendMessage(message, arg);
             }
             if (body != null && !ReferenceEquals(body.gameObject, go) && body.gameObject.activeInHierarchy)
             {
-                body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                body.gameObject.SendMessage(message, arg);
             }
         }
 
@@ -302,7 +289,7 @@ namespace UnityEngine
             public Collider A, B;
             public Rigidbody BodyA, BodyB;
             public bool Trigger;
-            public Vector3 Point, Normal;
+            public Vector3 Point;
         }
 
         // An unordered pair of colliders, compared by reference.

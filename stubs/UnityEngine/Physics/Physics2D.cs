@@ -65,7 +65,7 @@ namespace UnityEngine
         {
             if (!ReferenceEquals(a.Body2D, b.Body2D) && Physics.Overlaps(a, b, 2))
             {
-                Physics.Separate(a, b, 2, true, bothDynamic, out _);
+                Physics.Separate(a, b, 2, true, bothDynamic);
             }
         }
 
