@@ -4,11 +4,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags
     {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        Skybox = 1
     }
 
     public sealed class Camera : Behaviour
@@ -47,12 +43,6 @@ namespace UnityEngine
             var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float halfHeight = HalfHeight * local.z;
             return new Vector3(0.5f + 0.5f * local.x / (halfHeight * aspect), 0.5f + 0.5f * local.y / halfHeight, local.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var viewport = WorldToViewportPoint(position);
-            return new Vector3(viewport.x * pixelWidth, viewport.y * pixelHeight, viewport.z);
         }
 
         // z is the distance in front of the camera.

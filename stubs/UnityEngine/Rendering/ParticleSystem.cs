@@ -27,12 +27,6 @@ namespace UnityEngine
                 get => _system._loop;
                 set => _system._loop = value;
             }
-
-            public bool playOnAwake
-            {
-                get => _system._playOnAwake;
-                set => _system._playOnAwake = value;
-            }
         }
 
         // Unity's defaults for a new system.
@@ -45,11 +39,7 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
 
-        public float duration => _duration;
-
         public bool isPlaying => _playing && (_loop || Time.time - _startTime < _duration);
-
-        public bool isStopped => !isPlaying;
 
         // Unity starts a play-on-awake system whenever its object becomes active.
         private void OnEnable()
@@ -80,11 +70,6 @@ namespace UnityEngine
             {
                 system._playing = false;
             }
-        }
-
-        // Removes the particles alive; there are none here.
-        public void Clear(bool withChildren = true)
-        {
         }
 
         private ParticleSystem[] Systems(bool withChildren) =>

@@ -1,5 +1,5 @@
 // Stand-in for Unity's renderers (Renderer, MeshRenderer, LineRenderer, SpriteRenderer): nothing is
-// drawn; they keep enabled, their material and, for sprites, sprite and color.
+// drawn; they keep enabled, their material and, for sprites, color.
 using System;
 
 namespace UnityEngine
@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 }

@@ -11,8 +11,7 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGBA32 = 4
     }
 
     public class Texture : Object
@@ -24,12 +23,6 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
-
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Texture2D : Texture
@@ -69,8 +62,6 @@ namespace UnityEngine
             }
             _pixels[Index(x, y)] = color;
         }
-
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixels(Color[] colors)
         {

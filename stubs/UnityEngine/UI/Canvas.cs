@@ -2,18 +2,9 @@
 // drawn. CanvasGroup's interactable and blocksRaycasts are honoured by the UI's Selectable.
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
     }
 
     public sealed class CanvasGroup : Behaviour

@@ -7,7 +7,6 @@ namespace UnityEngine.UI
         {
             Simple = 0,
             Sliced = 1,
-            Tiled = 2,
             Filled = 3
         }
 
@@ -18,18 +17,6 @@ namespace UnityEngine.UI
             Radial90 = 2,
             Radial180 = 3,
             Radial360 = 4
-        }
-
-        public enum OriginHorizontal
-        {
-            Left = 0,
-            Right = 1
-        }
-
-        public enum OriginVertical
-        {
-            Bottom = 0,
-            Top = 1
         }
 
         public enum Origin90
@@ -72,7 +59,6 @@ namespace UnityEngine.UI
         public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public int fillOrigin { get; set; }
         public bool fillClockwise { get; set; } = true;
-        public bool preserveAspect { get; set; }
 
         public float fillAmount
         {
