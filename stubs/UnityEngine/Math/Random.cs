@@ -15,12 +15,6 @@ namespace UnityEngine
             _rng = new System.Random(seed);
         }
 
-        public static int seed
-        {
-            get => _seed;
-            set => InitState(value);
-        }
-
         // 0..1, both ends included.
         public static float value => (float)(_rng.Next() / (double)(int.MaxValue - 1));
 
