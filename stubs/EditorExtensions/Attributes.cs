@@ -8,13 +8,8 @@ namespace EditorExtensions.Attributes
     [AttributeUsage(AttributeTargets.Field)]
     public class FoldOutStartAttribute : PropertyAttribute
     {
-        public readonly string Name;
-        public readonly int Size;
-
         public FoldOutStartAttribute(string name, int size = 0)
         {
-            Name = name;
-            Size = size;
         }
     }
 
@@ -26,11 +21,8 @@ namespace EditorExtensions.Attributes
     [AttributeUsage(AttributeTargets.Field)]
     public class AutoCalcAttribute : PropertyAttribute
     {
-        public readonly bool Flag;
-
         public AutoCalcAttribute(bool flag)
         {
-            Flag = flag;
         }
     }
 
@@ -42,22 +34,16 @@ namespace EditorExtensions.Attributes
     [AttributeUsage(AttributeTargets.Field)]
     public class RootChildAttribute : PropertyAttribute
     {
-        public readonly bool Flag;
-
         public RootChildAttribute(bool flag)
         {
-            Flag = flag;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class ChildOnlyAttribute : PropertyAttribute
     {
-        public readonly bool Flag;
-
         public ChildOnlyAttribute(bool flag = true)
         {
-            Flag = flag;
         }
     }
 }

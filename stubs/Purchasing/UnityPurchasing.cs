@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
@@ -106,9 +105,7 @@ namespace UnityEngine.Purchasing
                 {
                     continue;
                 }
-                var price = (decimal)item.price;
-                var priceString = price.ToString("0.00", CultureInfo.InvariantCulture) + " " + catalog.currencyCode;
-                products.Add(new Product(definition, new ProductMetadata(priceString, item.title, item.description, catalog.currencyCode, price)));
+                products.Add(new Product(definition, new ProductMetadata(catalog.currencyCode, (decimal)item.price)));
             }
 
             if (products.Count == 0)

@@ -12,7 +12,6 @@ namespace SpilGames.Unity.Base.SDK
     public class SpilAdFinishedResponse
     {
         public string type;
-        public string network;
         public string reason;
 
         public enumAdType GetTypeAsEnum()
@@ -29,8 +28,5 @@ namespace SpilGames.Unity.Base.SDK
 
     public class SpilErrorMessage
     {
-        public int id;
-        public string name;
-        public string message;
     }
 }

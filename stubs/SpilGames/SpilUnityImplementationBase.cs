@@ -74,7 +74,7 @@ namespace SpilGames.Unity.Base.Implementations
             }
             _videoLoaded = false;
             Debug.Log("[Spil] rewarded video played: " + VideoFinishReason);
-            OnAdFinished?.Invoke(new SpilAdFinishedResponse { type = "rewardVideo", network = "stand-in", reason = VideoFinishReason });
+            OnAdFinished?.Invoke(new SpilAdFinishedResponse { type = "rewardVideo", reason = VideoFinishReason });
         }
 
         public void RequestBannerAd()
@@ -97,7 +97,7 @@ namespace SpilGames.Unity.Base.Implementations
         {
             if (!NPBinding.NetworkConnectivity.IsConnected)
             {
-                OnServerTimeRequestFailed?.Invoke(new SpilErrorMessage { id = 1, name = "ServerTimeRequestError", message = "No internet connection" });
+                OnServerTimeRequestFailed?.Invoke(new SpilErrorMessage());
                 return;
             }
             OnServerTimeRequestSuccess?.Invoke(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
@@ -145,21 +145,18 @@ namespace SpilGames.Unity.Base.Implementations
 
         public void SendCustomEvent(string eventName, Dictionary<string, object> parameters)
         {
-            TrackedEvents.Add(new TrackedEvent(eventName, parameters));
+            TrackedEvents.Add(new TrackedEvent(eventName));
             Debug.Log("[Spil] track " + eventName + (parameters.Count == 0 ? "" : " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value))));
         }
 
         public class TrackedEvent
         {
-            public TrackedEvent(string name, Dictionary<string, object> parameters)
+            public TrackedEvent(string name)
             {
                 Name = name;
-                Parameters = parameters;
             }
 
             public string Name { get; }
-
-            public Dictionary<string, object> Parameters { get; }
         }
     }
 }

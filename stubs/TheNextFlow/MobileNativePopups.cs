@@ -17,21 +17,17 @@ namespace TheNextFlow.UnityPlugins
                 _onAccept = null;
                 _onCancel = null;
                 IsDialogOpen = false;
-                DialogTitle = null;
             };
         }
 
-        // Host/test-facing: whether a dialog waits for an answer, and its title.
+        // Host/test-facing: whether a dialog waits for an answer.
         public static bool IsDialogOpen { get; private set; }
-
-        public static string DialogTitle { get; private set; }
 
         public static void OpenAlertDialog(string title, string message, string accept, string cancel, Action onAccept, Action onCancel)
         {
             _onAccept = onAccept;
             _onCancel = onCancel;
             IsDialogOpen = true;
-            DialogTitle = title;
             Debug.Log("[Dialog] " + title + ": " + message + " [" + accept + " / " + cancel + "]");
         }
 

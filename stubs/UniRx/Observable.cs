@@ -136,15 +136,6 @@ namespace UniRx
 
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext) =>
             source.Subscribe(new AnonymousObserver<T>(onNext, Throw, Nop));
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError) =>
-            source.Subscribe(new AnonymousObserver<T>(onNext, onError, Nop));
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted) =>
-            source.Subscribe(new AnonymousObserver<T>(onNext, Throw, onCompleted));
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted) =>
-            source.Subscribe(new AnonymousObserver<T>(onNext, onError, onCompleted));
     }
 
     public static class Observable

@@ -44,10 +44,6 @@ namespace VoxelBusters.NativePlugins
 
         public bool GetBool(string key) { return _values.TryGetValue(key, out var v) && v is bool b && b; }
 
-        public void SetDouble(string key, double value) { _values[key] = value; }
-
-        public double GetDouble(string key) { return _values.TryGetValue(key, out var v) && v is double d ? d : 0d; }
-
         // The values already live in the store; nothing is left to send.
         public void Synchronise()
         {

@@ -1,6 +1,5 @@
 // Stand-in for the native plugins' entry points (VoxelBusters): NPBinding hands out the game
 // services, cloud store, network state and utility; NPSettings holds the application settings.
-using System;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 
