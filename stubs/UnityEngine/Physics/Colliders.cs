@@ -8,46 +8,38 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        // The nearest Rigidbody up the parent chain, the collider's own object included.
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (var t = transform; t != null; t = t.parent)
-                {
-                    var body = t.GetComponent<Rigidbody>();
-                    if (body != null)
-                    {
-                        return body;
-                    }
-                }
-                return null;
-            }
-        }
+        public Rigidbody attachedRigidbody => Attached<Rigidbody>(transform);
 
-        public Bounds bounds
-        {
-            get
-            {
-                var t = transform;
-                var scale = t.lossyScale;
-                var size = Vector3.Scale(LocalSize, scale);
-                return new Bounds(t.position + Vector3.Scale(LocalCenter, scale), new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
-            }
-        }
+        public Bounds bounds => Box(transform, LocalCenter, LocalSize);
 
         internal virtual Vector3 LocalCenter => Vector3.zero;
         internal virtual Vector3 LocalSize => Vector3.one;
 
-        private void OnEnable()
+        private void OnEnable() => Physics.Enlist(Physics.Colliders, this, true);
+
+        private void OnDisable() => Physics.Enlist(Physics.Colliders, this, false);
+
+        // The nearest body up the parent chain, the collider's own object included (3D and 2D).
+        internal static T Attached<T>(Transform t) where T : Component
         {
-            if (!Physics.Colliders.Contains(this))
+            for (; t != null; t = t.parent)
             {
-                Physics.Colliders.Add(this);
+                var body = t.GetComponent<T>();
+                if (body != null)
+                {
+                    return body;
+                }
             }
+            return null;
         }
 
-        private void OnDisable() => Physics.Colliders.Remove(this);
+        // World box from the transform's position and lossy scale (3D and 2D).
+        internal static Bounds Box(Transform t, Vector3 center, Vector3 size)
+        {
+            var scale = t.lossyScale;
+            size = Vector3.Scale(size, scale);
+            return new Bounds(t.position + Vector3.Scale(center, scale), new Vector3(Mathf.Abs(size.x), Mathf.Abs(size.y), Mathf.Abs(size.z)));
+        }
     }
 
     public class BoxCollider : Collider

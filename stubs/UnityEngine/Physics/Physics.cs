@@ -135,6 +135,19 @@ namespace UnityEngine
             return false;
         }
 
+        // Enabled bodies and colliders (3D and 2D) are in their world's list, in the order they were enabled.
+        internal static void Enlist<T>(List<T> list, T item, bool enabled)
+        {
+            if (!enabled)
+            {
+                list.Remove(item);
+            }
+            else if (!list.Contains(item))
+            {
+                list.Add(item);
+            }
+        }
+
         internal static bool IsDynamic(Rigidbody body) => !body.isKinematic && body.gameObject.activeInHierarchy;
 
         // Moves a body's transform; dynamic bodies below it keep their own world position.

@@ -89,15 +89,9 @@ namespace UnityEngine
         // A sleeping body is at rest (as in Box2D, its velocity is cleared).
         public void Sleep() => velocity = Vector2.zero;
 
-        private void OnEnable()
-        {
-            if (!Physics2D.Bodies.Contains(this))
-            {
-                Physics2D.Bodies.Add(this);
-            }
-        }
+        private void OnEnable() => Physics.Enlist(Physics2D.Bodies, this, true);
 
-        private void OnDisable() => Physics2D.Bodies.Remove(this);
+        private void OnDisable() => Physics.Enlist(Physics2D.Bodies, this, false);
     }
 
     public class Collider2D : Component
@@ -106,35 +100,10 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
-        // The nearest Rigidbody2D up the parent chain, the collider's own object included.
-        public Rigidbody2D attachedRigidbody
-        {
-            get
-            {
-                for (var t = transform; t != null; t = t.parent)
-                {
-                    var body = t.GetComponent<Rigidbody2D>();
-                    if (body != null)
-                    {
-                        return body;
-                    }
-                }
-                return null;
-            }
-        }
+        public Rigidbody2D attachedRigidbody => Collider.Attached<Rigidbody2D>(transform);
 
-        // World box from the transform's position and lossy scale; z is the transform's.
-        public Bounds bounds
-        {
-            get
-            {
-                var t = transform;
-                var scale = t.lossyScale;
-                var size = LocalSize;
-                var center = t.position + new Vector3(offset.x * scale.x, offset.y * scale.y, 0f);
-                return new Bounds(center, new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
-            }
-        }
+        // Flat: z is the transform's.
+        public Bounds bounds => Collider.Box(transform, offset, LocalSize);
 
         internal virtual Vector2 LocalSize => Vector2.one;
 
@@ -144,15 +113,9 @@ namespace UnityEngine
             return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
         }
 
-        private void OnEnable()
-        {
-            if (!Physics2D.Colliders.Contains(this))
-            {
-                Physics2D.Colliders.Add(this);
-            }
-        }
+        private void OnEnable() => Physics.Enlist(Physics2D.Colliders, this, true);
 
-        private void OnDisable() => Physics2D.Colliders.Remove(this);
+        private void OnDisable() => Physics.Enlist(Physics2D.Colliders, this, false);
     }
 
     public class BoxCollider2D : Collider2D

@@ -17,15 +17,9 @@ namespace UnityEngine
             set => transform.position = value;
         }
 
-        private void OnEnable()
-        {
-            if (!Physics.Bodies.Contains(this))
-            {
-                Physics.Bodies.Add(this);
-            }
-        }
+        private void OnEnable() => Physics.Enlist(Physics.Bodies, this, true);
 
-        private void OnDisable() => Physics.Bodies.Remove(this);
+        private void OnDisable() => Physics.Enlist(Physics.Bodies, this, false);
     }
 
     public enum CollisionDetectionMode
