@@ -13,23 +13,13 @@ namespace DG.Tweening
             Vec(target, duration, () => target.position, v => target.position = v, endValue);
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration) =>
-            Float(target, duration, () => target.position.y, y =>
-            {
-                var p = target.position;
-                p.y = y;
-                target.position = p;
-            }, endValue);
+            Axis(target, duration, () => target.position, v => target.position = v, 1, endValue);
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration) =>
             Vec(target, duration, () => target.localPosition, v => target.localPosition = v, endValue);
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration) =>
-            Float(target, duration, () => target.localPosition.x, x =>
-            {
-                var p = target.localPosition;
-                p.x = x;
-                target.localPosition = p;
-            }, endValue);
+            Axis(target, duration, () => target.localPosition, v => target.localPosition = v, 0, endValue);
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
             Vec(target, duration, () => target.localScale, v => target.localScale = v, endValue);
@@ -70,38 +60,17 @@ namespace DG.Tweening
             return t;
         }
 
-        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
-        {
-            var start = Vector2.zero;
-            var t = DOTween.Make(duration, () => start = target.anchoredPosition,
-                p => target.anchoredPosition = Vector2.LerpUnclamped(start, endValue, p));
-            t.target = target;
-            return t;
-        }
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration) =>
+            Vec(target, duration, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue);
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration) =>
-            Float(target, duration, () => target.anchoredPosition.y, y =>
-            {
-                var p = target.anchoredPosition;
-                p.y = y;
-                target.anchoredPosition = p;
-            }, endValue);
+            Axis(target, duration, () => target.anchoredPosition, v => target.anchoredPosition = v, 1, endValue);
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            Float(target, duration, () => target.color.a, a =>
-            {
-                var c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue);
+            Alpha(target, duration, () => target.color, c => target.color = c, endValue);
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration) =>
-            Float(target, duration, () => target.color.a, a =>
-            {
-                var c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue);
+            Alpha(target, duration, () => target.color, c => target.color = c, endValue);
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) =>
             Float(target, duration, () => target.alpha, a => target.alpha = a, endValue);
@@ -113,6 +82,23 @@ namespace DG.Tweening
             t.target = target;
             return t;
         }
+
+        // One coordinate of a vector value; the others stay as they are at each step.
+        private static Tweener Axis(Object target, float duration, Func<Vector3> get, Action<Vector3> set, int axis, float end) =>
+            Float(target, duration, () => get()[axis], f =>
+            {
+                var v = get();
+                v[axis] = f;
+                set(v);
+            }, end);
+
+        private static Tweener Alpha(Object target, float duration, Func<Color> get, Action<Color> set, float end) =>
+            Float(target, duration, () => get().a, a =>
+            {
+                var c = get();
+                c.a = a;
+                set(c);
+            }, end);
 
         private static Tweener Vec(Object target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 end)
         {
