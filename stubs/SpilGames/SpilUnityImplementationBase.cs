@@ -25,7 +25,7 @@ namespace SpilGames.Unity.Base.Implementations
         public event Action OnFirebaseRemoteConfigUpdated;
         public event Action<bool> OnPrivacyPolicyStatus;
 
-        // Host/test-facing: every event sent through Track, with its parameters.
+        // Host/test-facing: every event sent through Track (its name; the parameters are printed).
         public List<TrackedEvent> TrackedEvents { get; } = new List<TrackedEvent>();
 
         // Host/test-facing: the reason a played video ends with, "close" (watched) or "dismiss".

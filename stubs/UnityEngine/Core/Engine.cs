@@ -42,10 +42,10 @@ namespace UnityEngine
         /// Starts the game as the player does: the [RuntimeInitializeOnLoadMethod] methods around the
         /// load of the first scene in the build.
         /// </summary>
-        public static void Boot(int firstScene = 0)
+        public static void Boot()
         {
             RunInitializers(RuntimeInitializeLoadType.BeforeSceneLoad);
-            SceneManager.LoadNow(firstScene, LoadSceneMode.Single, null);
+            SceneManager.LoadNow(0, LoadSceneMode.Single, null);
             RunInitializers(RuntimeInitializeLoadType.AfterSceneLoad);
         }
 
@@ -373,12 +373,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Unloads a scene's objects (all but DontDestroyOnLoad ones for a single load).</summary>
-        internal static void UnloadScene(int scene)
+        /// <summary>Unloads every scene object but the DontDestroyOnLoad ones (a single load).</summary>
+        internal static void UnloadScenes()
         {
             foreach (var go in Objects.Where(g => g.transform.parent == null && !g.isAsset && !g.destroyed &&
-                                                  g.sceneHandle != DontDestroyOnLoadScene &&
-                                                  (scene == 0 || g.sceneHandle == scene)).ToArray())
+                                                  g.sceneHandle != DontDestroyOnLoadScene).ToArray())
             {
                 DestroyNow(go);
             }

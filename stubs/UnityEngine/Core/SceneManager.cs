@@ -112,7 +112,7 @@ namespace UnityEngine.SceneManagement
             entry = entry ?? Build.First(e => e.BuildIndex == buildIndex);
             if (mode == LoadSceneMode.Single)
             {
-                Engine.UnloadScene(0);
+                Engine.UnloadScenes();
                 LoadedScenes.Clear();
             }
             var loaded = new Loaded { Handle = _nextHandle++, Name = entry.Name };
