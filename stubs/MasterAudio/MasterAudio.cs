@@ -1,5 +1,6 @@
-// Stand-in for the MasterAudio middleware (DarkTonic): keeps the mixer's mute state; no audio is
-// played.
+// Stand-in for the MasterAudio middleware (DarkTonic): keeps the mute state and the sounds asked
+// for; no audio is played.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -8,19 +9,35 @@ namespace DarkTonic.MasterAudio
     {
         static MasterAudio()
         {
-            Engine.Reset += () => MixerMuted = false;
+            Engine.Reset += () =>
+            {
+                MixerMuted = false;
+                PlaylistsMuted = false;
+                SoundsPlayed.Clear();
+            };
         }
 
         public static bool MixerMuted { get; set; }
 
+        public static bool PlaylistsMuted { get; private set; }
+
+        // Host/test-facing: the names of the sounds asked for, in order.
+        public static List<string> SoundsPlayed { get; } = new List<string>();
+
         public static void MuteAllPlaylists()
         {
+            PlaylistsMuted = true;
         }
 
         public static void UnmuteAllPlaylists()
         {
+            PlaylistsMuted = false;
         }
 
-        public static bool PlaySoundAndForget(string soundName) => true;
+        public static bool PlaySoundAndForget(string soundName)
+        {
+            SoundsPlayed.Add(soundName);
+            return true;
+        }
     }
 }
