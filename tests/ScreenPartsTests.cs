@@ -248,6 +248,11 @@ namespace Tests
             Assert.False(Spil.Instance.PrivacyPolicySettingsShown);
             Run("online on", "click PrivacySettings");
             Assert.True(Spil.Instance.PrivacyPolicySettingsShown);
+
+            // Accepted again, the policy reloads the game scene, and the reloaded game plays.
+            Run("accept", "wait 3", "tap", "wait 2");
+            Assert.Equal(2, Tracked("preloaderComplete"));
+            Assert.Equal(BombIt.ECharacterState.Launch, BombIt.Character.Instance.State);
         }
 
         [Fact]

@@ -50,6 +50,8 @@ namespace SpilGames.Unity.Base.Implementations
         public bool BannerRequested { get; private set; }
         public bool BannerShown { get; private set; }
         public bool PrivacyPolicySettingsShown { get; private set; }
+
+        private bool _policyAccepted;
         public int FirebaseRemoteConfigRequests { get; private set; }
 
         public void RequestRewardVideo()
@@ -126,9 +128,12 @@ namespace SpilGames.Unity.Base.Implementations
             Debug.Log("[Spil] privacy policy settings shown");
         }
 
-        // Host/test-facing: the player's answer to the privacy policy.
+        // Host/test-facing: the player's answer to the privacy policy, taken while the policy is
+        // asked: at the start until it is accepted, or from its settings.
         public void AnswerPrivacyPolicy(bool accepted)
         {
+            if (_policyAccepted && !PrivacyPolicySettingsShown) return;
+            _policyAccepted |= accepted;
             PrivacyPolicySettingsShown = false;
             OnPrivacyPolicyStatus?.Invoke(accepted);
         }

@@ -102,6 +102,8 @@ namespace UnityEngine
         public static void Frame()
         {
             SceneManager.ProcessLoads();
+            // What a loaded scene destroyed in its Awake is gone before any Start, as in Unity.
+            ProcessDestroys();
             Time.BeginFrame(FrameStep);
             FlushStarts();
 
