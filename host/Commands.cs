@@ -83,30 +83,34 @@ namespace Host
             if (result != null) Out.WriteLine(what + ": " + result);
         }
 
-        private static IEnumerable<Selectable> Clickable() =>
-            Object.FindObjectsOfType<Selectable>().Where(s => s.IsInteractable() && Touchable(s) == null).OrderBy(DrawOrderOf);
+        private static IEnumerable<Selectable> Clickable()
+        {
+            var order = DrawOrder();
+            return Object.FindObjectsOfType<Selectable>().Where(s => s.IsInteractable() && Touchable(s, order) == null).OrderBy(s => Place(order, s));
+        }
 
-        private static Selectable Find(string name, int nth) =>
-            Object.FindObjectsOfType<Selectable>().Where(s => s.name == name).OrderBy(DrawOrderOf).Skip(nth - 1).FirstOrDefault();
+        private static Selectable Find(string name, int nth)
+        {
+            var order = DrawOrder();
+            return Object.FindObjectsOfType<Selectable>().Where(s => s.name == name).OrderBy(s => Place(order, s)).Skip(nth - 1).FirstOrDefault();
+        }
 
         /// <summary>Touches the middle of the button; null when it took the touch, else why not.</summary>
         public static string Press(Selectable target)
         {
-            var why = Touchable(target);
+            var why = Touchable(target, DrawOrder());
             if (why != null) return why;
             var pressed = target is Toggle toggle ? toggle.Press() : ((Button)target).Press();
             return pressed ? null : "not interactable";
         }
 
         /// <summary>Whether a touch can reach the button: it is on the screen and nothing above covers it.</summary>
-        private static string Touchable(Selectable target)
+        private static string Touchable(Selectable target, List<Graphic> order)
         {
             if (target == null) return "no such button is shown";
             var point = (Vector2)target.transform.TransformPoint(((RectTransform)target.transform).rect.center);
             if (point.x < 0 || point.y < 0 || point.x > Screen.width || point.y > Screen.height) return "off the screen";
-            var order = DrawOrder();
-            var index = order.IndexOf(target.targetGraphic ?? target.GetComponent<Graphic>());
-            var blocker = order.Skip(index + 1).FirstOrDefault(g => !g.transform.IsChildOf(target.transform) && TakesTouch(g, point));
+            var blocker = order.Skip(order.IndexOf(target.targetGraphic ?? target.GetComponent<Graphic>()) + 1).FirstOrDefault(g => !g.transform.IsChildOf(target.transform) && TakesTouch(g, point));
             return blocker == null ? null : "covered by " + blocker.name;
         }
 
@@ -114,17 +118,16 @@ namespace Host
         private static bool TakesTouch(Graphic g, Vector2 point)
         {
             if (!g.raycastTarget || !g.isActiveAndEnabled) return false;
-            if (g.GetComponentsInParent<CanvasGroup>().Any(group => !group.blocksRaycasts)) return false;
+            if (g.GetComponentsInParent<CanvasGroup>().Any(group => group.enabled && !group.blocksRaycasts)) return false;
             var corners = new Vector3[4];
             g.rectTransform.GetWorldCorners(corners);
             if (corners[0].x > 0 || corners[0].y > 0 || corners[2].x < Screen.width || corners[2].y < Screen.height) return false;
-            return (!(g is Image image) || image.IsRaycastLocationValid(point, null)) &&
-                   g.GetComponents<ICanvasRaycastFilter>().All(f => ReferenceEquals(f, g) || f.IsRaycastLocationValid(point, null));
+            return g.GetComponents<ICanvasRaycastFilter>().All(f => f.IsRaycastLocationValid(point, null));
         }
 
-        private static int DrawOrderOf(Selectable s)
+        private static int Place(List<Graphic> order, Selectable s)
         {
-            var index = DrawOrder().IndexOf(s.targetGraphic ?? s.GetComponent<Graphic>());
+            var index = order.IndexOf(s.targetGraphic ?? s.GetComponent<Graphic>());
             return index < 0 ? int.MaxValue : index;
         }
 

@@ -40,7 +40,7 @@ namespace Host
             Obj("EnvironmentSceneLoader").Add<EnvironmentSceneLoader>();
 
             var effects = Obj("Effects").Add<EffectrsRefference>();
-            foreach (var name in new[] { "RobotExplosion", "ObstacleExplosion", "Jet", "JetPerfect", "CollectHard", "CollectChest", "PopUpCollectSoft", "NewCharacter", "BoughtCharacter" })
+            foreach (var name in Effects)
             {
                 effects.Set(name, Load<GameObject>("Effects/" + name));
             }
@@ -52,11 +52,11 @@ namespace Host
             BuildCharacter();
             BuildCamera();
             BuildDistanceMarker();
-            var gui = BuildGui();
+            var tutorialRefs = BuildGui();
 
             var tutorial = Obj("TutorialManager").Add<TutorialManager>();
             tutorial.Set("_tutorialSettings", new TutorialSettings { UpgradeAbilityType = AbilityType.Upgrade });
-            tutorial.Set("_tutorialUIRefs", gui.TutorialRefs);
+            tutorial.Set("_tutorialUIRefs", tutorialRefs);
         }
 
         private static void BuildCharacter()

@@ -40,6 +40,10 @@ namespace Host
             Engine.Frame();
         }
 
+        /// <summary>The effect prefabs, by the names of EffectrsRefference's fields.</summary>
+        private static readonly string[] Effects =
+            { "RobotExplosion", "ObstacleExplosion", "Jet", "JetPerfect", "CollectHard", "CollectChest", "PopUpCollectSoft", "NewCharacter", "BoughtCharacter" };
+
         private static GameObject Prefab(string path, GameObject go)
         {
             Resources.Register(path, go);
@@ -63,7 +67,7 @@ namespace Host
                 Obj("Nothing", bonus.transform, false), Obj("Hard", bonus.transform, false), Obj("Chest", bonus.transform, false),
             });
 
-            foreach (var effect in new[] { "RobotExplosion", "ObstacleExplosion", "Jet", "JetPerfect", "CollectHard", "CollectChest", "PopUpCollectSoft", "NewCharacter", "BoughtCharacter" })
+            foreach (var effect in Effects)
             {
                 Particles(Prefab("Effects/" + effect, Obj(effect + "Fx")));
             }

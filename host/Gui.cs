@@ -22,12 +22,7 @@ namespace Host
     public static partial class GameSetup
     {
         /// <summary>Where a sliding panel waits below the screen; shown, it sits at 0.</summary>
-        private const float Hidden = -3000f;
-
-        private sealed class GuiRefs
-        {
-            public TutorialUIRefs TutorialRefs;
-        }
+        public const float Hidden = -3000f;
 
         /// <summary>Fills a popup: its root and the DoozyUI element that shows and hides its panel.</summary>
         private static T Popup<T>(string name, Transform parent, out GameObject panel) where T : Component
@@ -59,7 +54,7 @@ namespace Host
             go.Add<NotificationController>().Set("_notificationSign", Sign(go.transform).GetComponent<NotificationSign>())
                 .Set("_abilityButton", tab).Set("_button", go.GetComponent<Button>()).Set("_notificationType", type);
 
-        private static GuiRefs BuildGui()
+        private static TutorialUIRefs BuildGui()
         {
             var canvas = Ui("Canvas", null);
             canvas.Add<Canvas>();
@@ -100,7 +95,7 @@ namespace Host
             BuildMiniGame(canvas.transform);
             BuildSkinPreview();
             BuildParametersTest(canvas.transform);
-            return new GuiRefs { TutorialRefs = BuildTutorialUi(canvas.transform, tabs) };
+            return BuildTutorialUi(canvas.transform, tabs);
         }
 
         private static void BuildHeader(GUIManager manager, Transform parent)

@@ -14,9 +14,6 @@ namespace Tests
     /// <summary>The shop, the VIP subscription screen, the settings screen and the store behind them.</summary>
     public class ShopTests : GameTest
     {
-        /// <summary>A start on the kept save folder, with the given commands typed on the splash.</summary>
-        private void Launch(params string[] beforeAccept) => StartGame(() => Run(beforeAccept));
-
 
         /// <summary>A touch that must reach its button.</summary>
         private void Click(params string[] names)
@@ -38,9 +35,6 @@ namespace Tests
         private static string Text(string name) => Object.FindObjectsOfType(typeof(TMP_Text), true).Cast<TMP_Text>().Single(t => t.name == name).text;
 
         private static bool Shown(ParentScreen screen) => (bool)screen.Get("ActiveNow");
-
-        /// <summary>Where the host's scene set-up parks a hidden panel.</summary>
-        private const float Hidden = -3000f;
 
         private static PanelBG ShopPanel() => (PanelBG)GUIManager.Instance.ShopScreen.Get("PanelBG");
 
@@ -71,7 +65,7 @@ namespace Tests
             Assert.True(Shown(GUIManager.Instance.HeaderScreen));
             Assert.Contains("DailyBonus", Buttons());
 
-            Launch();
+            StartGame();
             Assert.False(Badge("ShopButton"));
         }
 
@@ -125,7 +119,7 @@ namespace Tests
             Assert.Contains(Log, l => l.Contains("no_ads failed: PaymentDeclined"));
             Assert.False(PlayerProfile.HasNoAds);
 
-            Launch();
+            StartGame();
             Assert.True(MasterAudio.MixerMuted);
             Click("SettingsButton", "Sound");
             Assert.False(PlayerProfile.SoundMute);
@@ -187,7 +181,7 @@ namespace Tests
             UnityPurchasing.PurchasesPaid = true;
             Click("ShopButton", "NoAds", "ShopButton");
 
-            Launch();
+            StartGame();
             Assert.DoesNotContain("BunchOfGems", Buttons());
             Click("ShopButton");
             Assert.DoesNotContain("NoAds", Buttons());
@@ -196,8 +190,8 @@ namespace Tests
             Click("Subscription", "Monthly");
             Assert.DoesNotContain("Subscription", Buttons());
 
-            Launch();
-            Assert.Equal(Hidden - 200, ShopPanel().SourcePosY);
+            StartGame();
+            Assert.Equal(GameSetup.Hidden - 200, ShopPanel().SourcePosY);
             Assert.DoesNotContain("BunchOfGems", Buttons());
             GUIManager.Instance.VIPSubscriptionScreen.Show();
             Assert.False(Shown(GUIManager.Instance.VIPSubscriptionScreen));
@@ -206,7 +200,7 @@ namespace Tests
         [Fact]
         public void Vip_screen_is_never_shown_during_the_tutorial()
         {
-            Launch();
+            StartGame();
             Assert.True(Tutorial.TutorialManager.Instance.Running);
             GUIManager.Instance.VIPSubscriptionScreen.Show();
             Assert.False(Shown(GUIManager.Instance.VIPSubscriptionScreen));

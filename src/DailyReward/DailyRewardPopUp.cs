@@ -27,6 +27,7 @@ namespace DailyReward
         [SerializeField] private Button      _claimWithAdsBtn;
 
         private bool _requestingAds;
+        private IDisposable _videoWatched;
 
         private void OnDestroy()
         {
@@ -98,18 +99,12 @@ namespace DailyReward
             }
             _requestingAds = true;
 
-            AdmobManager.RewardedVideoWatched.Take(1).Subscribe(x => OnRewardedVideoWatched()).AddTo(this);
+            _videoWatched = AdmobManager.RewardedVideoWatched.Take(1).Subscribe(x => OnRewardedVideoWatched()).AddTo(this);
             AdmobManager.ShowRewardedVideo.Fire();
         }
 
         private void OnRewardedVideoWatched()
         {
-            // A request skipped earlier leaves its subscription behind; only a pending request
-            // is paid, and only once.
-            if (!_requestingAds)
-            {
-                return;
-            }
             // The manager re-requests server time before paying, so the coins arrive after that
             // response, not right here.
             DailyRewardManager.ClaimRewardWithAds.Fire();
@@ -125,6 +120,7 @@ namespace DailyReward
         private void OnRewardedVideoCancelled()
         {
             _requestingAds = false;
+            _videoWatched?.Dispose();
         }
 
         public void Show()

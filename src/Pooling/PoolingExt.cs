@@ -13,15 +13,6 @@ namespace Pooling
         private static readonly Dictionary<GameObject, int> PoolRefs = new Dictionary<GameObject, int>();
         private static readonly List<List<Component>> FreeElements = new List<List<Component>>();
 
-        static PoolingExt()
-        {
-            Engine.Reset += () =>
-            {
-                PoolRefs.Clear();
-                FreeElements.Clear();
-            };
-        }
-
         /// <summary>
         /// Takes a copy without placing it: a reused copy stays where it was returned.
         /// </summary>

@@ -21,7 +21,7 @@ namespace DarkTonic.MasterAudio
 
         public static bool PlaylistsMuted { get; private set; }
 
-        // Host/test-facing: the names of the sounds asked for, in order.
+        // The record of the sounds asked for, in order (not the library's API): nothing is played.
         public static List<string> SoundsPlayed { get; } = new List<string>();
 
         public static void MuteAllPlaylists()

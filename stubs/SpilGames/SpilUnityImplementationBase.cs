@@ -143,7 +143,6 @@ namespace SpilGames.Unity.Base.Implementations
             if (!PlayerPrefs.HasKey(UserIdKey))
             {
                 PlayerPrefs.SetString(UserIdKey, Guid.NewGuid().ToString());
-                PlayerPrefs.Save();
             }
             return PlayerPrefs.GetString(UserIdKey);
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 #if !UNITY_5
-using UnityEngine.Rendering;
 #endif
 
 namespace SRDebugger.Internal

@@ -15,8 +15,8 @@ namespace UnityEngine
 
         public bool applyRootMotion { get; set; }
 
-        // Read by tests (not Unity API): the state last entered, every state entered in order,
-        // every trigger set in order and the last one.
+        // The record of what the game asked for (not Unity API): the state last entered, every
+        // state entered in order, every trigger set in order and the last one.
         public string CurrentState { get; private set; }
         public List<string> PlayedStates { get; private set; } = new List<string>();
         public List<string> Triggers { get; private set; } = new List<string>();

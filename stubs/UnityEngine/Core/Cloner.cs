@@ -148,7 +148,7 @@ namespace UnityEngine
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!Copied(field) && !(t.Assembly == EngineAssembly && !field.IsNotSerialized)) continue;
+                    if (!Copied(field)) continue;
                     if (TryCopy(field.GetValue(value), field.FieldType, map, depth + 1, out var item)) field.SetValue(clone, item);
                 }
             }

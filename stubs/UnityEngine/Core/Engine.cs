@@ -102,8 +102,6 @@ namespace UnityEngine
         public static void Frame()
         {
             SceneManager.ProcessLoads();
-            // What a loaded scene destroyed in its Awake is gone before any Start, as in Unity.
-            ProcessDestroys();
             Time.BeginFrame(FrameStep);
             FlushStarts();
 
@@ -133,7 +131,6 @@ namespace UnityEngine
             StepCoroutines(Coroutine.Phase.EndOfFrame);
             ProcessDestroys();
             Live.RemoveAll(c => c.destroyed);
-            Time.EndFrame();
         }
 
         private static bool Runs(Component c) => !c.destroyed && c.started && c.onEnabled;
@@ -319,8 +316,9 @@ namespace UnityEngine
         internal static void QueueDestroy(Object obj, float delay) =>
             DestroyQueue.Add((obj, delay > 0 ? Time.time + delay : float.NegativeInfinity));
 
-        private static void ProcessDestroys()
+        internal static void ProcessDestroys()
         {
+            if (DestroyQueue.Count == 0) return;
             var due = DestroyQueue.Where(d => d.at <= Time.time).ToArray();
             DestroyQueue.RemoveAll(d => d.at <= Time.time);
             foreach (var (obj, _) in due)

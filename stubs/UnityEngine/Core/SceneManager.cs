@@ -126,6 +126,8 @@ namespace UnityEngine.SceneManagement
             {
                 entry.Build();
             }
+            // What the scene destroyed in its Awake is gone before any Start, as in Unity.
+            Engine.ProcessDestroys();
             Engine.CurrentScene = _activeHandle;
             sceneLoaded?.Invoke(new Scene(loaded.Handle), mode);
         }

@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        private const float maximumDeltaTime = 0.3333333f;
 
         public static float timeScale
         {
@@ -66,9 +66,5 @@ namespace UnityEngine
         }
 
         internal static void EndFixedStep() => _inFixedStep = false;
-
-        internal static void EndFrame()
-        {
-        }
     }
 }

@@ -6,12 +6,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static int _seed = Environment.TickCount;
-        private static System.Random _rng = new System.Random(_seed);
+        private static System.Random _rng = new System.Random();
 
         public static void InitState(int seed)
         {
-            _seed = seed;
             _rng = new System.Random(seed);
         }
 
