@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void The_daily_bonus_plays_the_mini_game_and_a_claim_pays_its_zone_and_starts_the_cooldown()
+        public void The_daily_bonus_plays_the_mini_game_and_a_claim_pays_its_zone_counts_once_and_starts_the_cooldown()
         {
             StartPlayer();
             Assert.True(Badge("DailyBonus"));
@@ -63,7 +63,7 @@ namespace Tests
             Assert.Equal("$500", Text("DailyRewardPopUp", "RewardMultiplied"));
             var before = Now;
             Run("click Claim");
-            Assert.Equal(250, PlayerProfile.SoftCurrency);
+            Assert.Equal((250L, 1), (PlayerProfile.SoftCurrency, PlayerPrefs.GetInt("rewardsWithoutVideo")));
             Assert.InRange(LastUsed, before, Now);
             Assert.True(GuiShown);
             Assert.False(PopupShown("DailyRewardPopUp"));

@@ -146,6 +146,35 @@ namespace Tests
             Assert.False(Shown("UpgradeVideo"));
         }
 
+        [Fact]
+        public void A_skipped_upgrade_video_pays_nothing_when_a_later_video_is_watched_for_something_else()
+        {
+            StartPlayed();
+            for (var i = 0; i < 3; i++) ResetRun();
+            var offered = FreeAbilityGenerator.GeneratedReward;
+            Run("click " + offered.Name + "Tab", "video dismiss", "click UpgradeVideo", "video close", "click RewardedVideoBtn");
+            Assert.Equal(0, PlayerProfile.GetUpgradeLevel(offered.Id));
+
+            PlayerProfile.ChestCollected.Fire(true);
+            Wait(0.1f);
+            Run("video dismiss", "click UpgradeVideo", "video close", "click RewardedVideoBtn");
+            Assert.Equal((0L, 0L), (PlayerProfile.SoftCurrency, PlayerProfile.HardCurrency));
+        }
+
+        [Fact]
+        public void The_shown_tab_follows_the_offer_when_it_is_made_and_when_it_runs_out()
+        {
+            StartPlayed();
+            for (var i = 0; i < 2; i++) ResetRun();
+            UnityEngine.Random.InitState(1); // the offer falls on the tab shown at start
+            ResetRun();
+            Assert.Same(BottomPanel.ActiveTab.AbilityData, FreeAbilityGenerator.GeneratedReward);
+            Assert.True(Shown("UpgradeVideo") && !Shown("Upgrade"));
+
+            for (var i = 0; i < 2; i++) ResetRun();
+            Assert.True(Shown("Upgrade") && !Shown("UpgradeVideo"));
+        }
+
         [Theory]
         [InlineData(0)]
         [InlineData(25)]
@@ -171,6 +200,23 @@ namespace Tests
                 Assert.False(Shown("GiftTab"));
             }
             Assert.Equal(3, kinds);
+        }
+
+        [Fact]
+        public void A_run_reward_is_paid_once_and_only_for_a_video_watched_for_it()
+        {
+            StartPlayed();
+            var resets = 0;
+            using var counting = RewardPopup.Reset.Subscribe(_ => resets++);
+            Run("tap", "wait 40", "video dismiss", "click CollectWithVideo", "click Collect", "wait 2");
+            var soft = PlayerProfile.SoftCurrency;
+            Run("video close", "click RewardedVideoBtn", "wait 2");
+            Assert.Equal((soft, 1), (PlayerProfile.SoftCurrency, resets));
+
+            Run("tap", "wait 40", "video dismiss", "click CollectWithVideo");
+            soft += long.Parse(Text("RewardPopup", "RewardMultiplied").Substring(1));
+            Run("video close", "click CollectWithVideo", "wait 2");
+            Assert.Equal((soft, 2), (PlayerProfile.SoftCurrency, resets));
         }
 
         [Fact]
@@ -223,7 +269,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A_rewarded_video_is_requested_again_after_it_ends_and_reloaded_five_seconds_after_none_was_available()
+        public void A_rewarded_video_is_requested_again_after_it_ends_and_one_asked_for_with_none_loaded_shows_the_no_video_popup_and_reloads_five_seconds_later()
         {
             StartPlayed();
             var closed = 0;
@@ -231,8 +277,10 @@ namespace Tests
             Run("video dismiss", "click RewardedVideoBtn");
             Assert.Equal(1, closed);
             Assert.True(AdmobManager.IsVideoAvailable);
+            Assert.False(Shown("NoVideoRoot"));
 
             Run("video off", "click RewardedVideoBtn");
+            Assert.True(Shown("NoVideoRoot"));
             Assert.False(AdmobManager.IsVideoAvailable);
             Run("video on", "wait 4.5");
             Assert.False(AdmobManager.IsVideoAvailable);

@@ -53,6 +53,7 @@ namespace Abilities
                 _throwsLeft--;
                 if (_throwsLeft <= 0)
                     GeneratedReward = null;
+                BottomPanel.ActiveTab.UpdateInfo(true);
                 return;
             }
 
@@ -64,6 +65,7 @@ namespace Abilities
                 GeneratedReward = _allAbilities.GetRandomAbility(); //генерация способности
                 _throwsLeft = _monetizationSettings.GetInt("freeAbilityThrowDuration");
                 _totalThrows = 0;
+                BottomPanel.ActiveTab.UpdateInfo(true);
             }
         }
 

@@ -158,7 +158,11 @@ namespace Admob
         {
             // Availability is cleared before playing, so a second request cannot start another
             // video until the SDK reports a new one.
-            if (!IsVideoAvailable) return;
+            if (!IsVideoAvailable)
+            {
+                UI.NoVideoAvailablePopUp.Show.Fire();
+                return;
+            }
 
             IsVideoAvailable = false;
             SpilInstance.PlayVideo();

@@ -76,10 +76,6 @@ namespace DailyReward
 
         public void CollectReward()
         {
-            // The manager's claim handler increments this counter as well, so one plain claim is
-            // counted twice.
-            RewardSystem.IncrementRewardedVideoWatches(false);
-
             SFX.ButtonClick();
             SFX.CollectSoftHardCurrency();
             EffectrsRefference.Instance.PopUpCollectSoft.AutoPool(BombIt.Character.Instance.transform.position, Quaternion.identity);

@@ -37,6 +37,7 @@ namespace UI
         public static readonly Signal Reset = new Signal();
 
         protected long SoftCurrencyReward;
+        private IDisposable _videoWatched;
 
         private void Awake()
         {
@@ -45,6 +46,7 @@ namespace UI
 
             Set.Subscribe(Set_).AddTo(this);
             Show.Subscribe(x => Show_()).AddTo(this);
+            AdmobManager.RewardedVideoClosed.Subscribe(x => _videoWatched?.Dispose()).AddTo(this);
         }
 
         public void Set_(long softCurrencyReward)
@@ -98,7 +100,7 @@ namespace UI
                 return;
             
             // Take(1) pays the reward only once, even if the watched signal fires again.
-            AdmobManager.RewardedVideoWatched
+            _videoWatched = AdmobManager.RewardedVideoWatched
                 .Take(1)
                 .Subscribe(x => { OnRewardedVideoWatched(); })
                 .AddTo(this);

@@ -22,6 +22,8 @@ namespace UI
         private IDisposable softCurrencyChanged;
         private IDisposable infoUpdated;
         private IDisposable videoAvailabilityChanged;
+        private IDisposable videoClosed;
+        private IDisposable videoWatched;
 
         private string SelectedAbilityId
         {
@@ -62,6 +64,7 @@ namespace UI
                     UpdateAdsButtonState(result);
                     
                 }).AddTo(this);
+                videoClosed = AdmobManager.RewardedVideoClosed.Subscribe(x => videoWatched?.Dispose()).AddTo(this);
             }
         }
 
@@ -78,6 +81,7 @@ namespace UI
             {
                 _button.onClick.RemoveListener(HandleForAds);
                 videoAvailabilityChanged.Dispose();
+                videoClosed.Dispose();
             }
         }
 
@@ -163,7 +167,7 @@ namespace UI
 
             // Take(1) ties this handler to the next reward only, so repeated clicks don't stack
             // rewards onto one video.
-            AdmobManager.RewardedVideoWatched.Take(1).Subscribe(x =>
+            videoWatched = AdmobManager.RewardedVideoWatched.Take(1).Subscribe(x =>
             {
                 OnVideoWatched();
             }).AddTo(this);
