@@ -146,5 +146,20 @@ namespace Tests
             PlayerProfile.AddHardCurrency(100);
             Assert.False(badge.activeSelf);
         }
+
+        [Fact]
+        public void Closing_the_skins_screen_shows_the_badge_from_the_gems_and_skins_of_now()
+        {
+            StartPlayer(63);
+            Run("click SkinsButton", "wait 1", "click BuySkin 1", "click SkinsButton", "wait 1");
+            Assert.Equal(13, PlayerProfile.HardCurrency);
+            Assert.False(Badge("SkinsButton"));
+
+            StartGame();
+            PlayerProfile.AddHardCurrency(137);
+            Assert.True(Badge("SkinsButton"));
+            Run("click SkinsButton", "wait 1", "click SkinsButton", "wait 1");
+            Assert.True(Badge("SkinsButton"));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Admob;
 using BombIt;
 using DailyReward;
@@ -107,8 +108,8 @@ namespace UI.Notification
         }
 
         /// <summary>
-        /// _enoughCurrency is set only by this initial scan; later currency changes do not update
-        /// it, so the ToggleScreen handler shows the badge from the state at startup.
+        /// _enoughCurrency is set by this initial scan and scanned again by the ToggleScreen
+        /// handler, so closing the skins screen shows the badge from the current gems and skins.
         /// </summary>
         private void SkinsProccess()
         {
@@ -154,6 +155,8 @@ namespace UI.Notification
                 {
                     if (!GUIManager.Instance.SkinsScreen.ActiveNow)
                     {
+                        _enoughCurrency = SkinUnlocker.LockedSkins.Any(skin => skin.UnlockType == SkinUnlockType.HardCurrency &&
+                            PlayerControl.PlayerProfile.HardCurrency >= skin.ValueToUnlock);
                         if (_enoughCurrency)
                         {
                             _notificationSign.Show();
