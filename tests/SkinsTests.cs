@@ -119,18 +119,6 @@ namespace Tests
         }
 
         [Fact]
-        public void A_skin_in_the_ignore_list_unlocks_without_its_popup()
-        {
-            StartPlayer(0);
-            Object.FindObjectOfType<NewSkinPopUp>().Set("_ignoreList", new System.Collections.Generic.List<Skin> { SkinLookup.GetSkinById("red") });
-            PlayerProfile.NewScore.Fire(300);
-            Run("wait 1");
-
-            Assert.True(Unlocked("red"));
-            Assert.False(PopupShown("NewSkinPopUp"));
-        }
-
-        [Fact]
         public void The_skins_badge_follows_affordable_gem_skins_not_yet_bought()
         {
             StartPlayer(0);
@@ -160,6 +148,24 @@ namespace Tests
             Assert.True(Badge("SkinsButton"));
             Run("click SkinsButton", "wait 1", "click SkinsButton", "wait 1");
             Assert.True(Badge("SkinsButton"));
+        }
+
+        [Fact]
+        public void An_ignored_skin_never_shows_and_the_run_still_reaches_its_reward()
+        {
+            StartPlayer(0);
+            Object.FindObjectOfType<NewSkinPopUp>().Set("_ignoreList", new System.Collections.Generic.List<Skin> { SkinLookup.GetSkinById("red"), SkinLookup.GetSkinById("gold") });
+            Spil.Instance.SetFirebaseRemoteConfigValue("Red_Value", "50");
+            Run("tap", "wait 1", "tap", "wait 25");
+            Assert.True(Unlocked("red"));
+            Assert.False(PopupShown("NewSkinPopUp"));
+            Assert.True(PopupShown("RewardPopup"));
+
+            Run("click Collect", "wait 3");
+            PlayerProfile.NewScore.Fire(1500);
+            Run("wait 1", "click SelectNewSkin", "wait 1");
+            Assert.Equal(("blue", true), (PlayerProfile.CurrentSkin, Unlocked("gold")));
+            Assert.False(PopupShown("NewSkinPopUp"));
         }
     }
 }

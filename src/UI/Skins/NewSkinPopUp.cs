@@ -64,10 +64,12 @@ namespace UI.Skins
             if (data.SyncedFromCloud)
                 return;
             
-            // A popup is already up, so the new skin waits its turn; Select shows it later.
+            // A popup is already up, so the new skin waits its turn; Select shows it later. An
+            // ignored skin is not queued.
             if(_skinsQueue.Count>0)
             {
-                _skinsQueue.Enqueue(data);
+                if (!_ignoreList.Exists(skin => skin.Id == data.SkinId))
+                    _skinsQueue.Enqueue(data);
                 return;
             }
             
@@ -84,10 +86,12 @@ namespace UI.Skins
                 }
             }
 
-            // Ignored skins are removed right away, leaving the queue empty for the next unlock.
+            // Ignored skins are removed right away, leaving the queue empty for the next unlock;
+            // the run still hears SkinSelect, on the next frame.
             if (ignoreSkin)
             {
                 _skinsQueue.Dequeue();
+                StartCoroutine(SkinSelectNextFrame());
                 return;
             }
 
@@ -99,7 +103,18 @@ namespace UI.Skins
         }
         
         /// <summary>
-        /// Shows a queued item without queueing it again or checking the ignore list.
+        /// The run subscribes to SkinSelect only after it has announced the skin, so it is told on
+        /// the next frame, unless a popup has come up by then and its Select will tell it.
+        /// </summary>
+        private IEnumerator SkinSelectNextFrame()
+        {
+            yield return null;
+            if (_skinsQueue.Count == 0)
+                SkinSelect?.Invoke();
+        }
+
+        /// <summary>
+        /// Shows a queued item without queueing it again; ignored skins are never queued.
         /// </summary>
         private void OnNewSkinShow(SkinUnlockData data)
         {
