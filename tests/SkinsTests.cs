@@ -167,5 +167,18 @@ namespace Tests
             Assert.Equal(("blue", true), (PlayerProfile.CurrentSkin, Unlocked("gold")));
             Assert.False(PopupShown("NewSkinPopUp"));
         }
+
+        [Fact]
+        public void A_subscriber_equips_a_vip_skin()
+        {
+            StartPlayer(0);
+            UnityEngine.Purchasing.UnityPurchasing.PurchasesPaid = true;
+            Run("click ShopButton", "wait 1", "click Subscription", "wait 1", "click Monthly", "wait 1", "click CloseVip", "wait 1", "click ShopButton", "wait 1");
+            Run("click SkinsButton", "wait 1", "click SkinTileButton 7");
+
+            Assert.True(PlayerProfile.HasSubscription);
+            Assert.Equal("vip1", PlayerProfile.CurrentSkin);
+            Assert.True(Active(Tiles()[6], "Selected"));
+        }
     }
 }

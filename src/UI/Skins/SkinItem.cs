@@ -52,7 +52,7 @@ namespace UI.Skins
 
         public bool HasSkinUnlocked
         {
-            get { return _skin != null && PlayerControl.PlayerProfile.HasUnlockedSkin(_skin.Id); }
+            get { return _skin != null && (PlayerControl.PlayerProfile.HasUnlockedSkin(_skin.Id) || VipSkin && PlayerControl.PlayerProfile.HasSubscription); }
         }
 
         public bool VipSkin
