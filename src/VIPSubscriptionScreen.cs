@@ -84,9 +84,9 @@ public class VIPSubscriptionScreen : ParentScreen
         SetDailyReward.Subscribe((long dailyReward) =>
         {
             _dailyRewardValue = dailyReward;
-            // The pattern groups thousands, so 1500 gives "1,500". A value of 0 gives ",", and
-            // values under 1000 get a leading comma, e.g. 250 gives ",250".
-            _dailyRewardText.text = "$" + string.Format("{0:###\\,###}", _dailyRewardValue) + " daily reward";
+            // The pattern groups thousands with commas, so 1500 gives "1,500", 250 gives "250"
+            // and 0 gives "0".
+            _dailyRewardText.text = "$" + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:#,0}", _dailyRewardValue) + " daily reward";
 
             // This rewrites the policy text with the fixed prices, so a reward fired after store
             // init replaces the live prices.

@@ -206,5 +206,16 @@ namespace Tests
             Assert.False(Shown(GUIManager.Instance.VIPSubscriptionScreen));
             Assert.DoesNotContain(Spil.Instance.TrackedEvents, e => e.Name == "vipSubscriptionOpen");
         }
+
+        [Theory]
+        [InlineData("250", "$250 daily reward")]
+        [InlineData("0", "$0 daily reward")]
+        [InlineData("1234567", "$1,234,567 daily reward")]
+        public void Vip_daily_reward_groups_thousands_and_adds_nothing_else(string reward, string shown)
+        {
+            StartPastTutorial(beforeAccept: () => Spil.Instance.SetFirebaseRemoteConfigValue("vipSubscriptionSoftCurrencyReward", reward));
+            Click("ShopButton", "Subscription");
+            Assert.Equal(shown, Text("DailyReward"));
+        }
     }
 }
