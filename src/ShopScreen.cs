@@ -204,6 +204,11 @@ public class ShopScreen : ParentScreen
                 FillDataFromMetadata();
             })
             .AddTo(this);
+
+        // A reloaded game scene starts after the store has initialised, so its prices are filled
+        // now.
+        if (IAPManager.GetProductMetadata(IAPIds.IAP_IDS_NO_ADS) != null)
+            FillDataFromMetadata();
         
         FillHardCurrencyForIAP();
     }

@@ -99,12 +99,14 @@ public class VIPSubscriptionScreen : ParentScreen
         // If the setting is missing, whatever GetLong returns becomes the reward shown.
         SetDailyReward.Fire(RuntimeSettings.Settings.MonetizationSettings.GetLong("vipSubscriptionSoftCurrencyReward"));
 
-        // This covers only an init completion that fires after this subscription; if init already
-        // finished, the fixed prices stay.
+        // This covers an init completion that fires after this subscription; if init already
+        // finished (a reloaded game scene), the prices are filled now.
         IAPManager.IAPControllerInitComplete.Subscribe(x =>
         {
             FillDataFromMetadata();
         }).AddTo(this);
+        if (IAPManager.GetProductMetadata("com.spilgames.bombitbouncemaster.rocket.demolition.subscription.weekly") != null)
+            FillDataFromMetadata();
     }
 
     public override void Show()

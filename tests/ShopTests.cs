@@ -217,5 +217,18 @@ namespace Tests
             Click("ShopButton", "Subscription");
             Assert.Equal(shown, Text("DailyReward"));
         }
+
+        [Fact]
+        public void Prices_show_after_the_privacy_policy_reloads_the_game()
+        {
+            StartPastTutorial();
+            Click("SettingsButton", "PrivacySettings");
+            Run("accept", "wait 3");
+            Click("ShopButton");
+            Assert.Equal(new[] { "1.99USD", "4.99USD", "9.99USD", "2.99USD" }, new[] { "bunchOfGemsPrice", "stackOfGemsPrice", "mountainOfGemsPrice", "noAdsPrice" }.Select(Text));
+            Click("Subscription");
+            Assert.Equal(("3 days free, then 3.99USD per week", "7.99USD"), (Text("PriceWeek"), Text("PriceMonth")));
+            Assert.Contains("Weekly subscription 3.99USD per week / Monthly subscription 7.99USD per month", Text("Policy"));
+        }
     }
 }
