@@ -119,18 +119,6 @@ namespace Tests
         }
 
         [Fact]
-        public void A_skin_in_the_ignore_list_unlocks_without_its_popup()
-        {
-            StartPlayer(0);
-            Object.FindObjectOfType<NewSkinPopUp>().Set("_ignoreList", new System.Collections.Generic.List<Skin> { SkinLookup.GetSkinById("red") });
-            PlayerProfile.NewScore.Fire(300);
-            Run("wait 1");
-
-            Assert.True(Unlocked("red"));
-            Assert.False(PopupShown("NewSkinPopUp"));
-        }
-
-        [Fact]
         public void The_skins_badge_follows_affordable_gem_skins_not_yet_bought()
         {
             StartPlayer(0);
@@ -145,6 +133,52 @@ namespace Tests
             PlayerProfile.UnlockSkin("green");
             PlayerProfile.AddHardCurrency(100);
             Assert.False(badge.activeSelf);
+        }
+
+        [Fact]
+        public void Closing_the_skins_screen_shows_the_badge_from_the_gems_and_skins_of_now()
+        {
+            StartPlayer(63);
+            Run("click SkinsButton", "wait 1", "click BuySkin 1", "click SkinsButton", "wait 1");
+            Assert.Equal(13, PlayerProfile.HardCurrency);
+            Assert.False(Badge("SkinsButton"));
+
+            StartGame();
+            PlayerProfile.AddHardCurrency(137);
+            Assert.True(Badge("SkinsButton"));
+            Run("click SkinsButton", "wait 1", "click SkinsButton", "wait 1");
+            Assert.True(Badge("SkinsButton"));
+        }
+
+        [Fact]
+        public void An_ignored_skin_never_shows_and_the_run_still_reaches_its_reward()
+        {
+            StartPlayer(0);
+            Object.FindObjectOfType<NewSkinPopUp>().Set("_ignoreList", new System.Collections.Generic.List<Skin> { SkinLookup.GetSkinById("red"), SkinLookup.GetSkinById("gold") });
+            Spil.Instance.SetFirebaseRemoteConfigValue("Red_Value", "50");
+            Run("tap", "wait 1", "tap", "wait 25");
+            Assert.True(Unlocked("red"));
+            Assert.False(PopupShown("NewSkinPopUp"));
+            Assert.True(PopupShown("RewardPopup"));
+
+            Run("click Collect", "wait 3");
+            PlayerProfile.NewScore.Fire(1500);
+            Run("wait 1", "click SelectNewSkin", "wait 1");
+            Assert.Equal(("blue", true), (PlayerProfile.CurrentSkin, Unlocked("gold")));
+            Assert.False(PopupShown("NewSkinPopUp"));
+        }
+
+        [Fact]
+        public void A_subscriber_equips_a_vip_skin()
+        {
+            StartPlayer(0);
+            UnityEngine.Purchasing.UnityPurchasing.PurchasesPaid = true;
+            Run("click ShopButton", "wait 1", "click Subscription", "wait 1", "click Monthly", "wait 1", "click CloseVip", "wait 1", "click ShopButton", "wait 1");
+            Run("click SkinsButton", "wait 1", "click SkinTileButton 7");
+
+            Assert.True(PlayerProfile.HasSubscription);
+            Assert.Equal("vip1", PlayerProfile.CurrentSkin);
+            Assert.True(Active(Tiles()[6], "Selected"));
         }
     }
 }
