@@ -3,14 +3,18 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BombIt;
 using DoozyUI;
 using PlayerControl;
 using SpilGames.Unity;
+using SRDebugger.Internal;
 using TheNextFlow.UnityPlugins;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
+using CategoryAttribute = System.ComponentModel.CategoryAttribute;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -25,7 +29,7 @@ namespace Host
         public static TextWriter Out = Console.Out;
 
         public const string Help = "tap | click NAME [N] | wait SECONDS | focus on|off | online on|off | accept | refuse | " +
-                                   "dialog yes|no | video close|dismiss|on|off | buttons | state | quit";
+                                   "dialog yes|no | video close|dismiss|on|off | buttons | texts NAME | debug [OPTION|screenshot] | state | quit";
 
         /// <summary>Runs one command line; false when the line asks to quit.</summary>
         public static bool Run(string line)
@@ -67,6 +71,12 @@ namespace Host
                 case "buttons":
                     Out.WriteLine("buttons: " + string.Join(" ", Clickable().Select(s => s.name)));
                     return true;
+                case "texts":
+                    PrintTexts(arg);
+                    return true;
+                case "debug":
+                    DebugPanel(arg);
+                    break;
                 case "state":
                     PrintState();
                     return true;
@@ -108,11 +118,15 @@ namespace Host
         private static string Touchable(Selectable target, List<Graphic> order)
         {
             if (target == null) return "no such button is shown";
-            var point = (Vector2)target.transform.TransformPoint(((RectTransform)target.transform).rect.center);
-            if (point.x < 0 || point.y < 0 || point.x > Screen.width || point.y > Screen.height) return "off the screen";
+            var point = Middle(target.transform);
+            if (!OnScreen(point)) return "off the screen";
             var blocker = order.Skip(order.IndexOf(target.targetGraphic ?? target.GetComponent<Graphic>()) + 1).FirstOrDefault(g => !g.transform.IsChildOf(target.transform) && TakesTouch(g, point));
             return blocker == null ? null : "covered by " + blocker.name;
         }
+
+        private static Vector2 Middle(Transform t) => t.TransformPoint(((RectTransform)t).rect.center);
+
+        private static bool OnScreen(Vector2 point) => point.x >= 0 && point.y >= 0 && point.x <= Screen.width && point.y <= Screen.height;
 
         /// <summary>A full-screen graphic that raycasts takes a touch anywhere its filters let it.</summary>
         private static bool TakesTouch(Graphic g, Vector2 point)
@@ -152,6 +166,45 @@ namespace Host
             foreach (Transform child in t) Walk(child, sorting, order);
         }
 
+        /// <summary>The texts shown under the objects of that name, in draw order: on the screen and not faded out.</summary>
+        private static void PrintTexts(string name)
+        {
+            var texts = DrawOrder().Where(g => g is TMPro.TMP_Text || g is Text).Where(g => g.GetComponentsInParent<Transform>().Any(t => t.name == name)
+                && OnScreen(Middle(g.transform)) && !g.GetComponentsInParent<CanvasGroup>().Any(c => c.alpha <= 0))
+                .Select(g => g.name + " = " + (g is Text text ? text.text : ((TMPro.TMP_Text)g).text).Replace("\n", "\\n")).ToList();
+            Out.WriteLine(texts.Count == 0 ? "no texts shown under " + name : string.Join(Environment.NewLine, texts));
+        }
+
+        /// <summary>
+        /// The debug panel's part: SROptions' public methods as buttons by category, one pressed by
+        /// name, or the bug report's screenshot taken and its PNG written into the save folder.
+        /// </summary>
+        private static void DebugPanel(string option)
+        {
+            var options = typeof(SROptions).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(m => !m.IsSpecialName && m.GetParameters().Length == 0).ToList();
+            if (option == "screenshot")
+            {
+                MainThreadDispatcher.StartCoroutine(BugReportScreenshotUtil.ScreenshotCaptureCo());
+                // It waits for the end of the frame.
+                Engine.Frame();
+                var file = Path.Combine(Application.persistentDataPath, "bug-report-screenshot.png");
+                File.WriteAllBytes(file, BugReportScreenshotUtil.ScreenshotData);
+                Out.WriteLine($"screenshot: {BugReportScreenshotUtil.ScreenshotData.Length} bytes in {file}");
+                // The bug report takes the bytes with it.
+                BugReportScreenshotUtil.ScreenshotData = null;
+            }
+            else if (options.FirstOrDefault(m => m.Name == option) is { } method)
+            {
+                method.Invoke(SROptions.Current, null);
+            }
+            else
+            {
+                Out.WriteLine("debug options: " + string.Join(" | ", options.GroupBy(m => m.GetCustomAttribute<CategoryAttribute>()?.Category ?? "Default")
+                    .Select(c => c.Key + ": " + string.Join(" ", c.Select(m => m.Name)))) + " | screenshot");
+            }
+        }
+
         private static void PrintState()
         {
             if (GUIManager.Instance == null)
@@ -172,6 +225,13 @@ namespace Host
                 var data = (PlayerProfileData)Object.FindObjectOfType<PlayerProfile>().Get("_profile");
                 Out.WriteLine($"run: gauge={Character.deltaX:0.00} perfect={data.PerfectLaunchCount} bounces={data.TotalBounces} broken={data.DestroyedObjCount} " +
                               $"at={character.bzRagdoll.GetHipsTransform().position} camera={Camera.main.GetComponent<CameraControl>().mode}@{Camera.main.transform.position}");
+            }
+            var environment = Object.FindObjectOfType<EnvironmentGenerator>();
+            if (environment != null)
+            {
+                var tiles = environment.loaded.Where(b => b.gameObject.activeInHierarchy).OrderBy(b => b.StartPoint.position.z).Select(b => $"{b.Name}@{b.StartPoint.position.z:0}");
+                var sequential = (List<WorldTileBlock>)Object.FindObjectOfType<WorldGeneratorSequential>().Get("_generatedBlocks");
+                Out.WriteLine($"world: tiles {string.Join(" ", tiles)} sequential={sequential.Count} dummy={Object.FindObjectOfType<DummyWorldGenerator>().transform.childCount}");
             }
             var services = NPBinding.GameServices;
             var achievements = "";

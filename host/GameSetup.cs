@@ -180,10 +180,19 @@ namespace Host
             environment.Add<EnvironmentGenerator>().Set("egConfig", Load<WorldGenerationSetConfig>("Environment/WorldConfig"));
 
             // The other two generators stand far to the sides of the run's track. Nothing in the
-            // game starts the sequential one: its InitPlayer and LoadWorld wait for a caller.
+            // game starts the sequential one, so once the scene is awake the host does, as its
+            // caller would: the character's hips (the body that flies) as its player and the
+            // world definition. Its blocks follow the player's x, so they lie 1000 m below the track.
             var sequential = Obj("WorldGeneratorSequential");
             sequential.transform.position = new Vector3(3000, 0, 0);
-            sequential.Add<WorldGeneratorSequential>().Set("worldRoot", sequential.transform);
+            var generator = sequential.Add<WorldGeneratorSequential>().Set("worldRoot", sequential.transform).Set("_startPositionY", -1000f);
+            void SetGoing(Scene scene, LoadSceneMode mode)
+            {
+                SceneManager.sceneLoaded -= SetGoing;
+                generator.InitPlayer(BombIt.Character.Instance.bzRagdoll.GetHipsTransform());
+                generator.LoadWorld(Load<WorldDefData>("Environment/WorldDef"));
+            }
+            SceneManager.sceneLoaded += SetGoing;
             var dummy = Obj("DummyWorldGenerator");
             dummy.transform.position = new Vector3(-3000, 0, 0);
             dummy.Add<DummyWorldGenerator>().Set("WorldSize", new Vector2(2, 3))

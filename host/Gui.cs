@@ -371,14 +371,16 @@ namespace Host
             return tip;
         }
 
-        /// <summary>The debug screen with the remote test values, hidden until the debug options show it.</summary>
+        /// <summary>The debug screen with the remote test values, shown over the game as a developer overlay that takes no touches.</summary>
         private static void BuildParametersTest(Transform parent)
         {
-            var go = Ui("ParametersTest", parent, false);
+            var go = Ui("ParametersTest", parent);
             var test = go.Add<Test.ParametersTest>();
             foreach (var text in new[] { "_testParamInt", "_testParamLong", "_testParamFloat", "_testParamString", "_testParamBool" })
             {
-                test.Set(text, Text(text.TrimStart('_'), go.transform));
+                var shown = Text(text.TrimStart('_'), go.transform);
+                shown.raycastTarget = false;
+                test.Set(text, shown);
             }
         }
 

@@ -258,19 +258,19 @@ namespace Tests
         [Fact]
         public void Parameters_test_screen_shows_remote_values_over_local_ones()
         {
-            StartPastTutorial();
-            Spil.Instance.SetFirebaseRemoteConfigValue("testParameterInt", "7");
-            Spil.Instance.SetFirebaseRemoteConfigValue("testParameterString", "remote");
-            var screen = Part<RectTransform>("ParametersTest");
-            screen.gameObject.SetActive(true);
-            Wait(0.1f);
-            string Shown(string name) => screen.Find(name).GetComponent<TMPro.TMP_Text>().text;
-            Assert.Equal(new[] { "7", "1000", "0.5", "remote", "True" },
-                new[] { "testParamInt", "testParamLong", "testParamFloat", "testParamString", "testParamBool" }.Select(Shown));
+            StartPastTutorial(beforeAccept: () =>
+                System.IO.File.WriteAllText(System.IO.Path.Combine(SaveFolder, "remote-config.json"), "{\"testParameterInt\": 7, \"testParameterString\": \"remote\"}"));
+            string Shown()
+            {
+                Output.GetStringBuilder().Clear();
+                Run("texts ParametersTest");
+                return Output.ToString().Trim();
+            }
+            Assert.Equal(string.Join(Environment.NewLine, "testParamInt = 7", "testParamLong = 1000", "testParamFloat = 0.5", "testParamString = remote", "testParamBool = True"), Shown());
 
             Spil.Instance.SetFirebaseRemoteConfigValue("testParameterBool", "False");
             Wait(0.1f);
-            Assert.Equal("False", Shown("testParamBool"));
+            Assert.EndsWith("testParamBool = False", Shown());
         }
 
         [Fact]

@@ -40,5 +40,13 @@ namespace Tests
             Assert.True(Spil.Instance.FirebaseRemoteConfigRequests > 0);
             Assert.Contains(Spil.Instance.TrackedEvents, e => e.Name == "preloaderComplete");
         }
+
+        [Fact]
+        public void The_environment_scene_lays_its_tiles_and_sets_the_sequential_generator_going()
+        {
+            StartGame();
+            Run("wait 1", "state");
+            Assert.Contains("world: tiles W01T00@-15 W01T01@285 W01T02@585 W02T01@885 W02T02@1185 sequential=5 dummy=6", Output.ToString());
+        }
     }
 }

@@ -1,9 +1,12 @@
 // Stand-in for the ad, analytics and backend SDK (SpilGames): rewarded videos and banners as
-// state, tracked events kept and printed, server time from the machine's clock, remote config
-// holding what a test put in it, the privacy-policy answer from the host, a kept user id.
+// state (banners printed), tracked events kept and printed, server time from the machine's clock,
+// remote config holding the key/value pairs of the save folder's remote-config.json (read at each
+// request) and what a test put in it, the privacy-policy answer from the host, a kept user id.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using SpilGames.Unity.Base.SDK;
 using UnityEngine;
 
@@ -12,6 +15,9 @@ namespace SpilGames.Unity.Base.Implementations
     public class SpilUnityImplementationBase
     {
         private const string UserIdKey = "SpilUserId";
+
+        // The remote config's values on this device: a JSON object of keys and values in the save folder.
+        private const string RemoteConfigFile = "remote-config.json";
 
         private readonly Dictionary<string, string> _remoteConfig = new Dictionary<string, string>();
         private bool _videoLoaded;
@@ -82,17 +88,20 @@ namespace SpilGames.Unity.Base.Implementations
         public void RequestBannerAd()
         {
             BannerRequested = true;
+            Debug.Log("[Spil] banner requested");
             OnAdAvailable?.Invoke(enumAdType.Banner);
         }
 
         public void ShowBannerAd()
         {
             BannerShown = true;
+            Debug.Log("[Spil] banner shown");
         }
 
         public void HideBannerAd()
         {
             BannerShown = false;
+            Debug.Log("[Spil] banner hidden");
         }
 
         public void RequestServerTime()
@@ -108,6 +117,14 @@ namespace SpilGames.Unity.Base.Implementations
         public void RequestFirebaseRemoteConfig(long cacheExpiration)
         {
             FirebaseRemoteConfigRequests++;
+            var file = Path.Combine(Application.persistentDataPath, RemoteConfigFile);
+            if (File.Exists(file))
+            {
+                foreach (var pair in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)))
+                {
+                    _remoteConfig[pair.Key] = pair.Value;
+                }
+            }
             OnFirebaseRemoteConfigUpdated?.Invoke();
         }
 

@@ -42,8 +42,10 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
+        // A hash of the machine name that stays the same from start to start (string.GetHashCode
+        // changes with every process).
         public static string deviceUniqueIdentifier =>
-            ((uint)Environment.MachineName.GetHashCode()).ToString("x8") + "-device";
+            Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName)), 0, 4).ToLowerInvariant() + "-device";
     }
 
     public static class Debug
