@@ -105,7 +105,7 @@ public class VIPSubscriptionScreen : ParentScreen
         {
             FillDataFromMetadata();
         }).AddTo(this);
-        if (IAPManager.GetProductMetadata("com.spilgames.bombitbouncemaster.rocket.demolition.subscription.weekly") != null)
+        if (IAPManager.GetProductMetadata(IAPIds.IAP_IDS_NO_ADS) != null)
             FillDataFromMetadata();
     }
 

@@ -827,8 +827,8 @@ namespace BombIt
         private void OnNewSkinUnlockedPopUpOpen(SkinUnlockData skinUnlockData)
         {
             _skinPopUpClosing = false;
-            NewSkinPopUp.NewSkinAvailable?.Invoke(skinUnlockData);
             NewSkinPopUp.SkinSelect += NewSkinPopUp_SkinSelect;
+            NewSkinPopUp.NewSkinAvailable?.Invoke(skinUnlockData);
         }
 
         /// <summary>

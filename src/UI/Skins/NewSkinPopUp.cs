@@ -87,11 +87,11 @@ namespace UI.Skins
             }
 
             // Ignored skins are removed right away, leaving the queue empty for the next unlock;
-            // the run still hears SkinSelect, on the next frame.
+            // the run still hears SkinSelect.
             if (ignoreSkin)
             {
                 _skinsQueue.Dequeue();
-                StartCoroutine(SkinSelectNextFrame());
+                SkinSelect?.Invoke();
                 return;
             }
 
@@ -102,17 +102,6 @@ namespace UI.Skins
             Show();
         }
         
-        /// <summary>
-        /// The run subscribes to SkinSelect only after it has announced the skin, so it is told on
-        /// the next frame, unless a popup has come up by then and its Select will tell it.
-        /// </summary>
-        private IEnumerator SkinSelectNextFrame()
-        {
-            yield return null;
-            if (_skinsQueue.Count == 0)
-                SkinSelect?.Invoke();
-        }
-
         /// <summary>
         /// Shows a queued item without queueing it again; ignored skins are never queued.
         /// </summary>
