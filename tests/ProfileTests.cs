@@ -109,6 +109,21 @@ namespace Tests
             Assert.True(character.DistanceReached > distance);
         }
 
+        [Fact]
+        public void Losing_focus_again_during_ready_or_go_pauses_again_and_restarts_the_countdown()
+        {
+            StartPastTutorial();
+            Run("tap", "wait 2", "focus off", "focus on", "wait 0.5", "focus off", "wait 2");
+            Assert.True(PauseScreen.IsPaused);
+            var distance = Character.Instance.DistanceReached;
+            Run("focus on", "wait 1.2", "focus off", "wait 2");
+            Assert.True(PauseScreen.IsPaused);
+            Assert.Equal(distance, Character.Instance.DistanceReached);
+            Assert.EndsWith("PauseScreen", Line("state", "screens:"));
+            Run("focus on", "wait 0.5");
+            Assert.EndsWith("PauseScreen:ready", Line("state", "screens:"));
+        }
+
         [Theory]
         [InlineData(ECharacterState.Idle, false)]
         [InlineData(ECharacterState.Stopped, false)]

@@ -119,7 +119,7 @@ namespace UI
 
         /// <summary>
         /// Focus and pause callbacks can both arrive for one switch; the IsPaused check makes the
-        /// second call do nothing.
+        /// second call do nothing, while a loss during "ready" or "go" pauses again.
         /// </summary>
         private void OnApplicationFocus(bool hasFocus)
         {
@@ -127,7 +127,7 @@ namespace UI
             {
                 if (!CanUsePauseScreen()) return;
                 
-                if (!IsPaused)
+                if (!IsPaused || _readyText.activeSelf || _goText.activeSelf)
                 {
                     Pause();
                 }
@@ -149,7 +149,7 @@ namespace UI
             {
                 if (!CanUsePauseScreen()) return;
 
-                if (!IsPaused)
+                if (!IsPaused || _readyText.activeSelf || _goText.activeSelf)
                 {
                     Pause();
                 }
