@@ -231,6 +231,26 @@ namespace Tests
         }
 
         [Fact]
+        public void J5_a_fast_run_with_three_bombs_ends_once_on_the_ground()
+        {
+            StartPlaying(speed: 10);
+            // Launched straight ahead, the body slides on the ground into the obstacle at z 435.
+            WaitUntil(() => Mathf.Abs(Character.deltaX) < 0.05f);
+            var (scores, popups) = (0, 0);
+            using (PlayerProfile.NewScore.Subscribe(_ => scores++))
+            using (RewardPopup.Show.Subscribe(_ => popups++))
+            {
+                Run("tap", "wait 7", "tap", "wait 1", "tap", "wait 1", "tap");
+                Land();
+                Wait(10);
+            }
+            Assert.Equal((1, 1), (scores, popups));
+            Assert.Equal(ECharacterState.Stopped, Hero.State);
+            Assert.InRange(Hips.y, 0, 1);
+            Assert.Equal((long)Hero.DistanceReached, PlayerProfile.TotalDistance);
+        }
+
+        [Fact]
         public void J5_a_run_that_reaches_the_side_border_is_turned_back_and_still_ends()
         {
             StartPlaying(speed: 40);

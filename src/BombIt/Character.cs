@@ -657,13 +657,14 @@ namespace BombIt
 
         private void OnCollisionEnter(Collision collision)
         {
-            // No collision effects apply before the character is actually flying.
+            // No collision effects apply before the character is actually flying or once it has stopped.
             switch (state)
             {
                 case ECharacterState.Reskin:
                 case ECharacterState.Idle:
                 case ECharacterState.PreLaunch:
                 case ECharacterState.Launch:
+                case ECharacterState.Stopped:
                     return;
             }
             if (collision.gameObject.GetComponent<Obstacle>() != null)
