@@ -251,6 +251,18 @@ namespace Tests
         }
 
         [Fact]
+        public void J22_after_a_level_up_the_progress_bar_shows_the_run_on_the_new_scale()
+        {
+            StartPlaying();
+            Launch();
+            Land();
+            var bar = GUIManager.Instance.HeaderScreen.ProgressBar;
+            Assert.True(PlayerProfile.CurrentLevel > 0);
+            Assert.Equal((long)Hero.DistanceReached / (float)bar.MaxValue, ((UnityEngine.UI.Image)bar.Get("image")).fillAmount, 3);
+            Assert.Equal(((Component)bar.Get("bestPointer")).GetComponent<RectTransform>().anchoredPosition.x, ((Component)bar.Get("currentPointer")).GetComponent<RectTransform>().anchoredPosition.x);
+        }
+
+        [Fact]
         public void J5_a_run_that_reaches_the_side_border_is_turned_back_and_still_ends()
         {
             StartPlaying(speed: 40);

@@ -46,9 +46,8 @@ namespace Tests
             Wait(25);
             Assert.Equal(ECharacterState.Stopped, Character.Instance.State);
             Assert.Equal($"{(int)Character.Instance.DistanceReached}m", Text(current));
-            // Past the level's score the bar is full and the pointer stays inside it.
+            // Past the level's score the level rises and the pointer stays inside the bar.
             Assert.True(PlayerProfile.HighScore > 200);
-            Assert.Equal(1f, ((Image)bar.Get("image")).fillAmount);
             Assert.InRange(((RectTransform)current.transform).anchoredPosition.x, 0, width);
 
             StartGame();

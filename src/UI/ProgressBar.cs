@@ -121,9 +121,10 @@ namespace UI
 
         private void UpdateLevelValues(long level)
         {
-            // A new maximum changes the scale, so the best pointer is placed again.
+            // A new maximum changes the scale, so the fill and both pointers are placed again.
             MaxValue = LevelUnlocker.GetScoreByLevel(level);
             BestValue = PlayerProfile.HighScore;
+            CurrentValue = _currentValue;
         }
 
         private void ChangeFillAmount(float value)
