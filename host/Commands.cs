@@ -172,6 +172,7 @@ namespace Host
                 var data = (PlayerProfileData)Object.FindObjectOfType<PlayerProfile>().Get("_profile");
                 Out.WriteLine($"run: gauge={Character.deltaX:0.00} perfect={data.PerfectLaunchCount} bounces={data.TotalBounces} broken={data.DestroyedObjCount} " +
                               $"at={character.bzRagdoll.GetHipsTransform().position} camera={Camera.main.GetComponent<CameraControl>().mode}@{Camera.main.transform.position}");
+                Out.WriteLine("bonuses: " + string.Join(" ", Object.FindObjectsOfType<BombItCore.FloatingBonus>().Select(b => b.transform.position)));
             }
             var services = NPBinding.GameServices;
             var achievements = "";

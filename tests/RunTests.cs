@@ -191,6 +191,32 @@ namespace Tests
         }
 
         [Fact]
+        public void J4_floating_bonuses_are_placed_one_unit_above_the_flight_path()
+        {
+            StartPlaying();
+            Launch();
+            // Once the launch has stopped pushing (1 + 3 s), every bonus placed (shown, or pooled
+            // at once as Nothing) lies one unit above the point where the body's path reaches its z.
+            Wait(4.1f);
+            var before = Bonuses();
+            var placed = new List<Vector3>();
+            for (var last = Hero.transform.position; !Hero.bzRagdoll.IsRagdolled; last = Hero.transform.position)
+            {
+                Engine.Frame();
+                placed.AddRange(Bonuses().Except(before).Except(placed).ToList());
+                var now = Hero.transform.position;
+                foreach (var p in placed.Where(p => last.z < p.z && p.z <= now.z))
+                {
+                    Assert.InRange(p.y - 1 - Mathf.Lerp(last.y, now.y, (p.z - last.z) / (now.z - last.z)), -0.1f, 0.1f);
+                }
+            }
+            Assert.NotEmpty(placed);
+        }
+
+        private static List<Vector3> Bonuses() =>
+            Object.FindObjectsOfType(typeof(FloatingBonus), true).Select(b => ((Component)b).transform.position).ToList();
+
+        [Fact]
         public void J5_landing_scores_the_distance_and_offers_distance_times_income()
         {
             StartPlaying(bouncing: 6);

@@ -132,8 +132,8 @@ namespace BombItCore
             // the minimum before this is called.
             var triggerIn = distance/velocityDir.magnitude;
             // With distance 10 and speed 20, the time is 0.5 s, so the point is velocity * 0.5
-            // plus gravity * 0.25 from the current position.
-            var spawnPosition = velocityDir * triggerIn + (Physics.gravity * triggerIn)*triggerIn + character.GetTransform().position + Vector3.up;
+            // plus gravity * 0.125 from the current position.
+            var spawnPosition = velocityDir * triggerIn + (Physics.gravity * triggerIn)*triggerIn/2 + character.GetTransform().position + Vector3.up;
             return spawnPosition;
         }
 
