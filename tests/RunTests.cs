@@ -191,6 +191,32 @@ namespace Tests
         }
 
         [Fact]
+        public void J4_floating_bonuses_are_placed_one_unit_above_the_flight_path()
+        {
+            StartPlaying();
+            Launch();
+            // Once the launch has stopped pushing (1 + 3 s), every bonus placed (shown, or pooled
+            // at once as Nothing) lies one unit above the point where the body's path reaches its z.
+            Wait(4.1f);
+            var before = Bonuses();
+            var placed = new List<Vector3>();
+            for (var last = Hero.transform.position; !Hero.bzRagdoll.IsRagdolled; last = Hero.transform.position)
+            {
+                Engine.Frame();
+                placed.AddRange(Bonuses().Except(before).Except(placed).ToList());
+                var now = Hero.transform.position;
+                foreach (var p in placed.Where(p => last.z < p.z && p.z <= now.z))
+                {
+                    Assert.InRange(p.y - 1 - Mathf.Lerp(last.y, now.y, (p.z - last.z) / (now.z - last.z)), -0.1f, 0.1f);
+                }
+            }
+            Assert.NotEmpty(placed);
+        }
+
+        private static List<Vector3> Bonuses() =>
+            Object.FindObjectsOfType(typeof(FloatingBonus), true).Select(b => ((Component)b).transform.position).ToList();
+
+        [Fact]
         public void J5_landing_scores_the_distance_and_offers_distance_times_income()
         {
             StartPlaying(bouncing: 6);
@@ -228,6 +254,38 @@ namespace Tests
                 var marker = Assert.Single(Object.FindObjectsOfType<LineDistanceMarker>());
                 Assert.Equal((int)second, (int)marker.transform.position.z);
             }
+        }
+
+        [Fact]
+        public void J5_a_fast_run_with_three_bombs_ends_once_on_the_ground()
+        {
+            StartPlaying(speed: 10);
+            // Launched straight ahead, the body slides on the ground into the obstacle at z 435.
+            WaitUntil(() => Mathf.Abs(Character.deltaX) < 0.05f);
+            var (scores, popups) = (0, 0);
+            using (PlayerProfile.NewScore.Subscribe(_ => scores++))
+            using (RewardPopup.Show.Subscribe(_ => popups++))
+            {
+                Run("tap", "wait 7", "tap", "wait 1", "tap", "wait 1", "tap");
+                Land();
+                Wait(10);
+            }
+            Assert.Equal((1, 1), (scores, popups));
+            Assert.Equal(ECharacterState.Stopped, Hero.State);
+            Assert.InRange(Hips.y, 0, 1);
+            Assert.Equal((long)Hero.DistanceReached, PlayerProfile.TotalDistance);
+        }
+
+        [Fact]
+        public void J22_after_a_level_up_the_progress_bar_shows_the_run_on_the_new_scale()
+        {
+            StartPlaying();
+            Launch();
+            Land();
+            var bar = GUIManager.Instance.HeaderScreen.ProgressBar;
+            Assert.True(PlayerProfile.CurrentLevel > 0);
+            Assert.Equal((long)Hero.DistanceReached / (float)bar.MaxValue, ((UnityEngine.UI.Image)bar.Get("image")).fillAmount, 3);
+            Assert.Equal(((Component)bar.Get("bestPointer")).GetComponent<RectTransform>().anchoredPosition.x, ((Component)bar.Get("currentPointer")).GetComponent<RectTransform>().anchoredPosition.x);
         }
 
         [Fact]
