@@ -64,17 +64,6 @@ namespace UI.Skins
             if (data.SyncedFromCloud)
                 return;
             
-            // A popup is already up, so the new skin waits its turn; Select shows it later. An
-            // ignored skin is not queued.
-            if(_skinsQueue.Count>0)
-            {
-                if (!_ignoreList.Exists(skin => skin.Id == data.SkinId))
-                    _skinsQueue.Enqueue(data);
-                return;
-            }
-            
-            _skinsQueue.Enqueue(data);
-            
             string skinId = data.SkinId;
 
             bool ignoreSkin = false;
@@ -86,14 +75,22 @@ namespace UI.Skins
                 }
             }
 
-            // Ignored skins are removed right away, leaving the queue empty for the next unlock;
-            // the run still hears SkinSelect.
+            // Ignored skins never enter the queue; with no popup up, the run still hears SkinSelect.
             if (ignoreSkin)
             {
-                _skinsQueue.Dequeue();
-                SkinSelect?.Invoke();
+                if (_skinsQueue.Count == 0)
+                    SkinSelect?.Invoke();
                 return;
             }
+
+            // A popup is already up, so the new skin waits its turn; Select shows it later.
+            if(_skinsQueue.Count>0)
+            {
+                _skinsQueue.Enqueue(data);
+                return;
+            }
+            
+            _skinsQueue.Enqueue(data);
 
             _currentSkin = SkinLookup.GetSkinById(skinId);
 
