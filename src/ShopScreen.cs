@@ -59,10 +59,10 @@ public class ShopScreen : ParentScreen
         ShadowBG = GetComponentInChildren<ShadowBG>(true);
         PanelBG = GetComponentInChildren<PanelBG>(true);
 
-        // This subscription has no AddTo, so it is never disposed together with this screen.
         VIPSubscriptionScreen
             .SetDailyReward
-            .Subscribe(dailyReward => { _dailyRewardText.text = $"{dailyReward} daily"; });
+            .Subscribe(dailyReward => { _dailyRewardText.text = $"{dailyReward} daily"; })
+            .AddTo(this);
 
         // The initial layout is set without animation via ChangeOnStart. When both conditions
         // hold, the subscription offset is applied after the no-ads one.
