@@ -52,8 +52,10 @@ namespace Abilities
             {
                 _throwsLeft--;
                 if (_throwsLeft <= 0)
+                {
                     GeneratedReward = null;
-                BottomPanel.ActiveTab.UpdateInfo(true);
+                    BottomPanel.ActiveTab.UpdateInfo(true);
+                }
                 return;
             }
 
