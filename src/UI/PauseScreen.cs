@@ -104,7 +104,7 @@ namespace UI
 
         /// <summary>
         /// The pause screen is skipped with no character, during the tutorial, and while the
-        /// character is waiting for start, stopped or reskinning.
+        /// character is waiting for start, stopped, complete or reskinning.
         /// </summary>
         private bool CanUsePauseScreen()
         {
@@ -113,6 +113,7 @@ namespace UI
             if (Tutorial.TutorialManager.Instance.Running) return false;
             if (character.State == ECharacterState.Idle) return false;
             if (character.State == ECharacterState.Stopped) return false;
+            if (character.State == ECharacterState.Complete) return false;
             if (character.State == ECharacterState.Reskin) return false;
             return true;
         }
