@@ -18,9 +18,10 @@ namespace VoxelBusters.NativePlugins
         // sign-in works from the device's account either way.
         public bool ServersReachable = true;
 
+        // The device has the game services; sign-in itself fails while offline.
         public bool IsAvailable()
         {
-            return NPBinding.NetworkConnectivity.IsConnected;
+            return true;
         }
 
         public void LoadAchievements(LoadAchievementsCompletion onCompletion)
