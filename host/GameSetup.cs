@@ -61,7 +61,10 @@ namespace Host
                 .Set("_renderers", new System.Collections.Generic.List<MeshRenderer> { bomb.Add<MeshRenderer>() });
 
             var bonus = Prefab("Prefabs/FloatingBonus", Obj("FloatingBonus"));
-            bonus.Add<BoxCollider>().isTrigger = true;
+            var bonusTrigger = bonus.Add<BoxCollider>();
+            bonusTrigger.isTrigger = true;
+            // Bonuses sit one unit above the path of a body that flies lying (1 unit tall): 2 units reach it.
+            bonusTrigger.size = Vector3.one * 2;
             bonus.Add<FloatingBonus>().Set("visualisations", new System.Collections.Generic.List<GameObject>
             {
                 Obj("Nothing", bonus.transform, false), Obj("Hard", bonus.transform, false), Obj("Chest", bonus.transform, false),
