@@ -127,12 +127,14 @@ namespace Tests
         [Theory]
         [InlineData(ECharacterState.Idle, false)]
         [InlineData(ECharacterState.Stopped, false)]
+        [InlineData(ECharacterState.Complete, false)]
         [InlineData(ECharacterState.Launch, true)]
-        public void No_pause_while_waiting_stopped_or_in_the_tutorial(ECharacterState state, bool tutorial)
+        public void No_pause_while_waiting_stopped_complete_or_in_the_tutorial(ECharacterState state, bool tutorial)
         {
             if (tutorial) StartGame();
             else StartPastTutorial();
-            Run(tutorial ? "wait 6" : "wait 0", state == ECharacterState.Idle ? "wait 0" : "tap", state == ECharacterState.Stopped ? "wait 25" : "wait 2");
+            Run(tutorial ? "wait 6" : "wait 0", state == ECharacterState.Idle ? "wait 0" : "tap", state >= ECharacterState.Stopped ? "wait 25" : "wait 2");
+            if (state == ECharacterState.Complete) Run("click Collect", "wait 0.2");
             Assert.Equal(state, Character.Instance.State);
 
             Run("focus off", "wait 1");
@@ -160,23 +162,30 @@ namespace Tests
         }
 
         [Fact]
-        public void The_auth_buttons_follow_the_sign_in_and_need_a_connection()
+        public void The_auth_buttons_follow_the_sign_in()
         {
             StartPastTutorial();
             Run("click SettingsButton", "wait 1");
             Assert.Contains(" SignOut ", Line("buttons", "buttons:"));
 
-            Run("online off", "click SignOut", "wait 0.5");
-            Assert.True(SignedIn);
-            Assert.Contains("NoInternetPopUp", Line("state", "screens:"));
-
-            Run("click CloseNoInternet", "online on", "click SignOut", "wait 0.1");
+            Run("click SignOut", "wait 0.1");
             Assert.False(SignedIn);
             Assert.Contains(" Login ", Line("buttons", "buttons:"));
 
             Run("click Login", "wait 0.1");
             Assert.True(SignedIn);
             Assert.Contains(" SignOut ", Line("buttons", "buttons:"));
+        }
+
+        [Fact]
+        public void An_offline_first_start_readies_the_profile_and_the_next_start_asks_whether_to_sign_in()
+        {
+            StartGame(() => Run("online off"));
+            Assert.True(PlayerProfile.IsReady);
+            Assert.False(SignedIn);
+
+            StartGame();
+            Assert.True(MobileNativePopups.IsDialogOpen);
         }
 
         [Theory]
