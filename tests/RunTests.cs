@@ -148,6 +148,7 @@ namespace Tests
             }
             Character.OnBombThrowed -= counted;
             Assert.Equal(GameConstants.MaxTaps, throws);
+            Assert.Equal(throws, DarkTonic.MasterAudio.MasterAudio.SoundsPlayed.Count(s => s == "Explosion"));
             Assert.Equal(3, bounces);
             Assert.Equal(0, Hero.remainingTap);
             Assert.False(((GameObject)Hero.Get("bombRoot")).activeSelf);

@@ -58,6 +58,8 @@ namespace BombIt
 
         private void Explosion()
         {
+            // A contact explosion ends the fuse, so the bomb explodes once.
+            _explosionCoroutine.Stop(this);
             SFX.Explosion();
             state = EBombState.Explosion;
             foreach (var renderer in _renderers)
@@ -141,11 +143,11 @@ namespace BombIt
         }
 
         /// <summary>
-        /// A bomb that leaves the camera's view explodes at once, even mid-flight.
+        /// A dropped bomb that leaves the camera's view explodes at once, even mid-flight.
         /// </summary>
         void OnBecameInvisible()
         {
-            Explosion();
+            if (state == EBombState.Dropped) Explosion();
         }
 
         public void SetVelocity(Vector3 velocity)
