@@ -94,9 +94,9 @@ public class WorldGeneratorSequential : WorldGenerator<WorldTileBlock>
     /// </summary>
     protected override void InitWorld()
     {
-        // With limits the first join point is at x = 0, distancePast before the start z.
+        // With limits the first join point is at x = 0, on the start z.
         if (_useGenerationLimits)
-            _spawnPoint = new Vector3(0.0f, _startPositionY, _startGenerationZ-distancePast);
+            _spawnPoint = new Vector3(0.0f, _startPositionY, _startGenerationZ);
         else
         {
             // Without limits playerTr must already be set through InitPlayer, since it is read
@@ -246,9 +246,11 @@ public class WorldGeneratorSequential : WorldGenerator<WorldTileBlock>
     /// </summary>
     protected virtual void PrepareWorld()
     {
-        // Blocks from the previous definition go back to their pool before it is replaced.
+        // Blocks from the previous definition go back to their pool before it is replaced, and
+        // leave the list of generated blocks.
         if (worldBlocksPool != null)
             worldBlocksPool.DespawnAll();
+        _generatedBlocks.Clear();
 
         if (ObjectsPool != null)
         {

@@ -395,6 +395,10 @@ namespace Tests
             player.position = new Vector3(3000, 0, 1000);
             Wait(0.1f);
             Assert.Equal(new float[] { 850, 1150, 1450, 1750, 2050, 2350 }, generator.GetComponentsInChildren<WorldTileBlock>().Select(b => b.transform.position.z).OrderBy(z => z));
+
+            // Loaded again with limits, it lists only its new blocks, laid from the start z to the end.
+            generator.LoadWorld(Resources.Load<WorldDefData>("Environment/WorldDef"), 1000, 600, -1000);
+            Assert.Equal(new float[] { 1150, 1450, 1750 }, ((List<WorldTileBlock>)generator.Get("_generatedBlocks")).Select(b => b.transform.position.z));
         }
     }
 }
