@@ -2,6 +2,7 @@ using BombIt;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Pooling;
 using UI;
 using UniRx;
@@ -122,8 +123,9 @@ public class EnvironmentGenerator : MonoBehaviour
             _currentWorldIdx = UnityEngine.Random.Range(0, worldCount);
 
             // Redraws while the picked world still has an active tile, because its pooled
-            // instances are still on the track.
-            while (IsWorldAvailable(_currentWorldIdx))
+            // instances are still on the track; when every world has one, the pick stands.
+            var anyFree = Enumerable.Range(0, worldCount).Any(i => !IsWorldAvailable(i));
+            while (anyFree && IsWorldAvailable(_currentWorldIdx))
             {
                 _currentWorldIdx = UnityEngine.Random.Range(0, worldCount);
             }

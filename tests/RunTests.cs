@@ -374,6 +374,19 @@ namespace Tests
         }
 
         [Fact]
+        public void J20_a_track_of_one_world_is_relaid_on_reset()
+        {
+            StartPlaying();
+            var generator = Object.FindObjectOfType<EnvironmentGenerator>();
+            ((WorldGenerationSetConfig)generator.Get("_config")).Worlds.RemoveRange(1, 3);
+            Launch();
+            Land();
+            Run("click Collect", "wait 2");
+            Assert.Equal(ECharacterState.Idle, Hero.State);
+            Assert.Contains(generator.loaded, b => b.Name == "W01T00" && b.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void J20_the_sequential_and_dummy_generators_lay_their_blocks()
         {
             StartPlaying();
