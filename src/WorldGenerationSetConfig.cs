@@ -9,9 +9,7 @@ public class WorldGenerationSetConfig : ScriptableObject
 
     internal void AddBlock(WorldTileBlock go)
     {
-        // Names are matched with Contains, so an entry whose name includes the block's world name
-        // also counts this block.
-        var worldParams = Worlds.Find(f => f.WorldName.Contains(go.WorldName));
+        var worldParams = Worlds.Find(f => f.WorldName == go.WorldName);
 
         if (worldParams == null)
         {

@@ -16,6 +16,8 @@ namespace BombIt
 
         void OnValidate()
         {
+            // Coroutines run only in play mode, so the old world can only be cleared there.
+            if (!Application.isPlaying) return;
             ClearWorld();
             GenerateWorld();
         }

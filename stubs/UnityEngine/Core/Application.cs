@@ -24,6 +24,9 @@ namespace UnityEngine
 
         public static bool isEditor => false;
 
+        /// <summary>The host is always the running player.</summary>
+        public static bool isPlaying => true;
+
         public static string identifier => "com.example.game";
 
         /// <summary>No browser here: the link is logged.</summary>
