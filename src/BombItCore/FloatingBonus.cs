@@ -59,11 +59,12 @@ namespace BombItCore
             visualisations[(int) _type].SetActive(true);
         }
         /// <summary>
-        /// Any trigger contact collects the bonus; a type other than Hard or Chest just
-        /// decommissions it.
+        /// The first trigger contact collects the bonus; a type other than Hard or Chest just
+        /// decommissions it. Later contacts of the same step find it already pooled.
         /// </summary>
         void OnTriggerEnter(Collider other)
         {
+            if (!gameObject.activeSelf) return;
             switch (_type)
             {
                 case EBonusType.Hard:
