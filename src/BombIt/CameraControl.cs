@@ -119,7 +119,7 @@ namespace BombIt {
             {
                 // Kill without completing, so the OnComplete that re-arms the floater does not
                 // run. The offset then eases back to zero over 3 s, and the mode stays Idle until
-                // that finishes, so the offset keeps being applied.
+                // that finishes, so the offset keeps being applied. A mode taken meanwhile stays.
                 idleTweener.Pause()
                 .Kill();
                 idleTweener = null;
@@ -135,7 +135,7 @@ namespace BombIt {
 
         private void SetNormal()
         {
-            SetState(Mode.Normal);
+            if (mode == Mode.Idle) SetState(Mode.Normal);
         }
 
         private void OnSwitchState(ECharacterState eCharacterState)
@@ -228,7 +228,8 @@ namespace BombIt {
         {
             // Each leg moves to a random point within idleRadius over a random duration between
             // idleRndMin and idleRndMax. The floater re-arms itself only while the mode is still
-            // Idle.
+            // Idle. A leg still running from an earlier Idle is killed, so one floater runs.
+            idleTweener?.Kill();
             var nextIdlePos = Random.insideUnitSphere * idleRadius;
 
             idleTweener = DOTween.To(() => idleLocalPos, a => idleLocalPos = a, nextIdlePos,

@@ -632,7 +632,7 @@ namespace BombIt
 
             if (bzRagdoll._state == BzRagdoll.RagdollState.BlendToAnim)
             {
-                transform.DORotate(new Vector3(0, transform.position.y, 0), 0.5f);
+                transform.DORotate(new Vector3(0, transform.rotation.eulerAngles.y, 0), 0.5f);
             }
 
             CorrectHeight();

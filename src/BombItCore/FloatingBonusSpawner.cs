@@ -146,7 +146,7 @@ namespace BombItCore
                 // Draws an editor preview of the trajectory in steps of i/8 seconds.
                 pos.Add( pos[i-1] + (Character.Instance.RBVelocity + Physics.gravity * ((float)i * 0.5f / 4f)) * ((float)i * 0.5f / 4f) );
             }
-            for (var i = 0; i < pos.Count - 2; i++)
+            for (var i = 0; i < pos.Count - 1; i++)
             {
                 Gizmos.DrawLine(pos[i], pos[i + 1]);
             }
