@@ -80,6 +80,10 @@ namespace Tests
             Run("click Back");
             Assert.False(PopupShown("DailyRewardTimePopUp"));
             Assert.True(GuiShown);
+
+            // The privacy policy accepted again reloads the game scene; the saved claim stays.
+            Run("click SettingsButton", "wait 0.5", "click PrivacySettings", "accept", "wait 3");
+            Assert.InRange(LastUsed, before, Now);
         }
 
         [Theory]

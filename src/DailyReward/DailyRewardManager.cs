@@ -402,8 +402,12 @@ namespace DailyReward
 
             }
 
-            // Saved again on teardown in case the last write failed silently.
-            SaveLastTimeUsed();
+            // Saved again on teardown in case the last write failed silently; a duplicate never
+            // loaded the save, so only the instance that did writes it.
+            if (_instance == this)
+            {
+                SaveLastTimeUsed();
+            }
         }
     }
 }
