@@ -5,6 +5,7 @@ using Skins;
 using SpilGames.Unity;
 using UI.Notification;
 using UI.Skins;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Host;
@@ -125,7 +126,13 @@ namespace Tests
             var badge = GameObject.Find("SkinsButton").GetComponentInChildren<NotificationSign>(true).gameObject;
             Assert.False(badge.activeSelf);
 
-            PlayerProfile.AddHardCurrency(50);
+            Skin affordable = null;
+            using (SkinUnlocker.HasEnoughCurrencyToUnlock.Subscribe(skin => affordable = skin))
+            {
+                PlayerProfile.AddHardCurrency(50);
+                Wait(1.5f);
+            }
+            Assert.Equal("green", affordable?.Id);
             Assert.True(badge.activeSelf);
             PlayerProfile.AddHardCurrency(-1);
             Assert.False(badge.activeSelf);

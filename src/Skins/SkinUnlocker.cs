@@ -192,19 +192,19 @@ namespace Skins
         }
 
         /// <summary>
-        /// Fires for at most one skin per call, the first affordable one in dictionary order; the
-        /// comparison is strictly greater, so an exact balance does not fire.
+        /// Fires for at most one skin per call, the first affordable one in lookup order among all
+        /// locked skins (the locked set holds only distance skins); an exact balance affords it.
         /// </summary>
         private void DoUserCurrencyCheck()
         {
-            foreach (Skin skin in _lockedSkins.Values)
+            foreach (Skin skin in LockedSkins)
             {
                 if (skin.UnlockType != SkinUnlockType.HardCurrency)
                 {
                     continue;
                 }
 
-                if (PlayerProfile.HardCurrency > skin.ValueToUnlock)
+                if (PlayerProfile.HardCurrency >= skin.ValueToUnlock)
                 {
                     HasEnoughCurrencyToUnlock.Fire(skin);
                     return;
