@@ -15,13 +15,13 @@ public class Pointer : MonoBehaviour
     }
 
     /// <summary>
-    /// The fraction is value divided by (max − min) and does not subtract min; e.g. value 150 with
-    /// range 0 to 300 gives 0.5, so the pointer sits at half the width.
+    /// The fraction is (value − min) divided by (max − min); e.g. value 200 with range 100 to 300
+    /// gives 0.5, so the pointer sits at half the width.
     /// </summary>
     public void Follow(float width, float value, float minValue, float maxValue)
     {
         float range = maxValue - minValue;
-        var percentage = value / range;
+        var percentage = (value - minValue) / range;
 
         // Past the maximum the pointer stays where it was, but the meters text still updates.
         if (percentage <= 1f)

@@ -129,10 +129,10 @@ namespace UI
 
         private void ChangeFillAmount(float value)
         {
-            // The fraction is value / (max − min); Unity clamps fillAmount to 0..1, so distances
-            // beyond the maximum show a full bar.
+            // The fraction is (value − min) / (max − min); Unity clamps fillAmount to 0..1, so
+            // distances beyond the maximum show a full bar.
             float range = _maxValue - _minValue;
-            var percentage = value / range;
+            var percentage = (value - _minValue) / range;
 
             image.fillAmount = percentage;
         }
