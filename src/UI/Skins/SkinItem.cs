@@ -226,7 +226,7 @@ namespace UI.Skins
         {
             HidePurchaseState();
             gameObject.SetActive(false);
-            _selected = false;
+            Deselect();
             this.ReturnToPool();
         }
 
