@@ -469,7 +469,7 @@ namespace PlayerControl
 
         private void OnKeyValueStoreDidInitialize(bool success)
         {
-            if (!success && !NPBinding.CloudServices.IsInitialised() && _cloudInitializationCoroutine == null)
+            if (!success && !NPBinding.CloudServices.IsInitialised())
             {
                 if (!_isProfileReady)
                 {
@@ -477,7 +477,10 @@ namespace PlayerControl
                     ProfileReady.Fire();
                 }
 
-                _cloudInitializationCoroutine = StartCoroutine(CloudReInitializationCoroutine());
+                if (_cloudInitializationCoroutine == null)
+                {
+                    _cloudInitializationCoroutine = StartCoroutine(CloudReInitializationCoroutine());
+                }
 
                 return;
             }
