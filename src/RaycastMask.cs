@@ -164,9 +164,7 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
 
         try
         {
-            // The upper bound uses > rather than >=, so a pixel exactly at width or height gets
-            // through to GetPixel.
-            if (pixelPos.x < 0 || pixelPos.y < 0 || pixelPos.x > m_Sprite.texture.width || pixelPos.y > m_Sprite.texture.height)
+            if (pixelPos.x < 0 || pixelPos.y < 0 || pixelPos.x >= m_Sprite.texture.width || pixelPos.y >= m_Sprite.texture.height)
                 return false;
             valid &= m_Sprite.texture.GetPixel(pixelPos.x, pixelPos.y).a > 0.0f;
         }
