@@ -23,10 +23,11 @@ namespace UI
 
         /// <summary>
         /// In the Shop panel, the VIP and no-ads buttons appear only while their purchases are
-        /// missing.
+        /// missing. A hide still waiting for its animation is called off.
         /// </summary>
         public void ShowAll()
         {
+            StopAllCoroutines();
             _objectListToDisable.ForEach(obj =>
             {
                 obj.SetActive(true);
