@@ -66,9 +66,8 @@ namespace DailyReward
             string rewardPattern = settings.GetString("offlineRewardPattern");
 
             _rewardValueText.text = string.Format(rewardPattern, reward);
-            // reward * adsMultiplier is a float and is formatted unrounded, while the amount paid
-            // is rounded to a long.
-            _rewardMultipliedText.text = string.Format(rewardPattern, reward * adsMultiplier);
+            // Rounded to a whole amount as the manager rounds the amount it pays.
+            _rewardMultipliedText.text = string.Format(rewardPattern, (long)Math.Round(reward * adsMultiplier));
             _adsMultiplierText.text = string.Format(adsPattern, adsMultiplier);
 
             Show();
