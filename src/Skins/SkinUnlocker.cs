@@ -193,7 +193,8 @@ namespace Skins
 
         /// <summary>
         /// Fires for at most one skin per call, the first affordable one in lookup order among all
-        /// locked skins (the locked set holds only distance skins); an exact balance affords it.
+        /// skins not yet unlocked, since _lockedSkins holds only the distance skins; an exact
+        /// balance affords it.
         /// </summary>
         private void DoUserCurrencyCheck()
         {
