@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>J14: the daily mini-game, its reward popup and its cooldown.</summary>
+    /// <summary>The daily mini-game, its reward popup and its cooldown.</summary>
     public class DailyTests : GameTest
     {
         private const long Timer = 86400000;

@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_a_tap_on_the_red_zone_launches_a_perfect_run_that_the_camera_follows()
+        public void A_tap_on_the_red_zone_launches_a_perfect_run_that_the_camera_follows()
         {
             StartPlaying(wait: 0);
             Run("tap");
@@ -106,7 +106,7 @@ namespace Tests
         [Theory]
         [InlineData(0, false)]
         [InlineData(4, true)]
-        public void J2_launch_power_comes_from_the_zone_and_the_speed_level(int speed, bool perfect)
+        public void Launch_power_comes_from_the_zone_and_the_speed_level(int speed, bool perfect)
         {
             StartPlaying(speed);
             long perfects = 0;
@@ -125,7 +125,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_each_tap_in_flight_throws_a_bomb_that_breaks_obstacles_and_bounces_the_character()
+        public void Each_tap_in_flight_throws_a_bomb_that_breaks_obstacles_and_bounces_the_character()
         {
             StartPlaying();
             var obstacle = Object.FindObjectsOfType<Obstacle>().First(o => o.transform.position == new Vector3(4, 2, 235));
@@ -159,7 +159,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_floating_bonuses_ahead_pay_hard_currency_in_every_run_and_a_chest_shows_the_gift_tab()
+        public void Floating_bonuses_ahead_pay_hard_currency_in_every_run_and_a_chest_shows_the_gift_tab()
         {
             PlayerProfile.IsChestCollected = false;
             StartPlaying();
@@ -192,7 +192,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_floating_bonuses_are_placed_one_unit_above_the_flight_path()
+        public void Floating_bonuses_are_placed_one_unit_above_the_flight_path()
         {
             StartPlaying();
             Launch();
@@ -218,7 +218,7 @@ namespace Tests
             Object.FindObjectsOfType(typeof(FloatingBonus), true).Select(b => ((Component)b).transform.position).ToList();
 
         [Fact]
-        public void J5_landing_scores_the_distance_and_offers_distance_times_income()
+        public void Landing_scores_the_distance_and_offers_distance_times_income()
         {
             StartPlaying(bouncing: 6);
             long best = 0;
@@ -258,7 +258,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_a_fast_run_with_three_bombs_ends_once_on_the_ground()
+        public void A_fast_run_with_three_bombs_ends_once_on_the_ground()
         {
             StartPlaying(speed: 10);
             // Launched straight ahead, the body slides on the ground into the obstacle at z 435.
@@ -278,7 +278,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J22_after_a_level_up_the_progress_bar_shows_the_run_on_the_new_scale()
+        public void After_a_level_up_the_progress_bar_shows_the_run_on_the_new_scale()
         {
             StartPlaying();
             Launch();
@@ -290,7 +290,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_a_run_that_reaches_the_side_border_is_turned_back_and_still_ends()
+        public void A_run_that_reaches_the_side_border_is_turned_back_and_still_ends()
         {
             StartPlaying(speed: 40);
             for (var i = 0; i < 200 && Mathf.Abs(Character.deltaX) < 0.995f; i++) Engine.Frame();
@@ -304,7 +304,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_collect_pays_the_reward_resets_the_world_once_and_the_next_run_launches()
+        public void Collect_pays_the_reward_resets_the_world_once_and_the_next_run_launches()
         {
             StartPlaying();
             AdmobManager.TotalClicks = 0;
@@ -341,7 +341,7 @@ namespace Tests
         [InlineData("close", 2f)]
         [InlineData("dismiss", 0f)]
         [InlineData("off", 0f)]
-        public void J6_collect_with_video_pays_the_reward_times_the_multiplier_only_when_watched(string video, float multiplier)
+        public void Collect_with_video_pays_the_reward_times_the_multiplier_only_when_watched(string video, float multiplier)
         {
             StartPlaying();
             Launch();
@@ -354,7 +354,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_tiles_are_laid_ahead_hidden_behind_and_relaid_on_reset()
+        public void Tiles_are_laid_ahead_hidden_behind_and_relaid_on_reset()
         {
             StartPlaying(speed: 40);
             var generator = Object.FindObjectOfType<EnvironmentGenerator>();
@@ -374,7 +374,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_a_track_of_one_world_is_relaid_on_reset()
+        public void A_track_of_one_world_is_relaid_on_reset()
         {
             StartPlaying();
             var generator = Object.FindObjectOfType<EnvironmentGenerator>();
@@ -387,7 +387,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J20_the_sequential_and_dummy_generators_lay_their_blocks()
+        public void The_sequential_and_dummy_generators_lay_their_blocks()
         {
             StartPlaying();
             var dummy = GameObject.Find("DummyWorldGenerator").transform;
