@@ -124,7 +124,7 @@ namespace BombIt {
                 .Kill();
                 idleTweener = null;
 
-                var idleLocalPosTo = DOTween.To(() => idleLocalPos, a => idleLocalPos = a, Vector3.zero, 3f)
+                DOTween.To(() => idleLocalPos, a => idleLocalPos = a, Vector3.zero, 3f)
                 .OnComplete(SetNormal);
             }
             else
@@ -338,10 +338,10 @@ namespace BombIt {
             yield return null;
         }
 
-        internal static void Shake(bool v)
+        internal static void Shake(bool shake)
         {
-            _instance.shake = v;
-            if(v) _instance.SetState(Mode.Shake);
+            _instance.shake = shake;
+            if(shake) _instance.SetState(Mode.Shake);
         }
     }
 }

@@ -129,7 +129,7 @@ namespace BombIt
         private bool _withinRedZone;
         private Vector3 _bombOffset = Vector3.zero;
         private Vector3 _bombTossOffset;
-        private static TweenCallback jt;
+        private static TweenCallback resetRotation;
 
         private float timeout = 1f;
 
@@ -213,9 +213,9 @@ namespace BombIt
             }
         }
 
-        internal static void SetReskin(bool v)
+        internal static void SetReskin(bool reskin)
         {
-            _reskin = v;
+            _reskin = reskin;
         }
 
         public static float deltaX = 0;
@@ -305,13 +305,13 @@ namespace BombIt
         /// _turned records whether ReskinStart has already been triggered. Later calls jump
         /// straight into the reskin idle clip so the turn-in is not replayed.
         /// </summary>
-        internal static void Reskin(bool v)
+        internal static void Reskin(bool reskin)
         {
-            _reskin = v;
+            _reskin = reskin;
 
             var instance = Instance;
             var anim = instance.animator;
-            if (v)
+            if (reskin)
             {
                 instance.State = ECharacterState.Reskin;
 
@@ -331,7 +331,7 @@ namespace BombIt
                 anim.SetTrigger("ReskinStop");
                 instance.State = ECharacterState.Idle;
                 instance.transform.DORotate(Vector3.zero, 1).
-                OnComplete(jt ??= () => Instance.transform.rotation = Quaternion.identity);
+                OnComplete(resetRotation ??= () => Instance.transform.rotation = Quaternion.identity);
                 _turned = false;
             }
         }
@@ -582,10 +582,9 @@ namespace BombIt
                 return;
             }
 
-            var bodyPos = body.position;
             // Beyond |x| 130 the X velocity is mirrored on the root and on every ragdoll body, and
             // the position is clamped back to ±130.
-            if (Mathf.Abs(bodyPos.x) > 130)
+            if (Mathf.Abs(body.position.x) > 130)
             {
                 Debug.LogWarning("Character hit the border! Check why!");
                 rb.velocity = new Vector3(-rb.velocity.x, rb.velocity.y, rb.velocity.z);
@@ -676,8 +675,7 @@ namespace BombIt
                     State = ECharacterState.FlyUp;
                     WorldTileBlock.HideObject(collision.gameObject);
                     SFX.FallHit();
-                    var expl = EffectrsRefference.Instance.ObstacleExplosion.AutoPool<ParticleObject>().transform;
-                    expl.position = collision.contacts[0].point;
+                    EffectrsRefference.Instance.ObstacleExplosion.AutoPool<ParticleObject>().transform.position = collision.contacts[0].point;
                     PlayerProfile.IncreaseDestroyedObjCount();
                 }
                 else
@@ -767,11 +765,11 @@ namespace BombIt
             {
                 var deltaTime = Time.deltaTime;
                 var velocityMultiplier = GameConstants.FloorVelocityDecreaseMultiplier;
-                foreach (var rb in ragdollController.rigidbodies)
+                foreach (var ragdollBody in ragdollController.rigidbodies)
                 {
                     // Per-frame damping factor. Example: multiplier 0.5 and deltaTime 0.02 give
                     // 0.99.
-                    rb.velocity *= 1 - (1 - velocityMultiplier) * deltaTime;
+                    ragdollBody.velocity *= 1 - (1 - velocityMultiplier) * deltaTime;
                 }
             }
         }

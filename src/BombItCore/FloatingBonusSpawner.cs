@@ -113,8 +113,7 @@ namespace BombItCore
                     remainingBonuses > 0)
                 {
                     var floatingBonus = floatingBonusPrefab.Pool<FloatingBonus>();
-                    var tr = floatingBonus.transform;
-                    tr.position = CalculateSpawnPosition(GameConstants.MinVelocityToSpawnBonus);
+                    floatingBonus.transform.position = CalculateSpawnPosition(GameConstants.MinVelocityToSpawnBonus);
                     remainingBonuses--;
                 }
             }
@@ -127,14 +126,13 @@ namespace BombItCore
         {
             Character character = Character.Instance;
 
-            var velocityDir = character.RBVelocity;
+            var velocity = character.RBVelocity;
             // A zero velocity gives an infinite time here; the spawn guard requires speed above
             // the minimum before this is called.
-            var triggerIn = distance/velocityDir.magnitude;
+            var triggerIn = distance/velocity.magnitude;
             // With distance 10 and speed 20, the time is 0.5 s, so the point is velocity * 0.5
             // plus gravity * 0.125 from the current position.
-            var spawnPosition = velocityDir * triggerIn + (Physics.gravity * triggerIn)*triggerIn/2 + character.GetTransform().position + Vector3.up;
-            return spawnPosition;
+            return velocity * triggerIn + (Physics.gravity * triggerIn)*triggerIn/2 + character.GetTransform().position + Vector3.up;
         }
 
         void OnDrawGizmos()
@@ -144,7 +142,7 @@ namespace BombItCore
             for (var i = 1; i < 10; i++)
             {
                 // Draws an editor preview of the trajectory in steps of i/8 seconds.
-                pos.Add( pos[i-1] + (Character.Instance.RBVelocity + Physics.gravity * ((float)i * 0.5f / 4f)) * ((float)i * 0.5f / 4f) );
+                pos.Add( pos[i-1] + (Character.Instance.RBVelocity + Physics.gravity * (i * 0.5f / 4f)) * (i * 0.5f / 4f) );
             }
             for (var i = 0; i < pos.Count - 1; i++)
             {

@@ -30,7 +30,6 @@ namespace BombItCore
 
             if (_camera != null)
             {
-                CameraClearFlags flags = _camera.clearFlags;
                 _camera.backgroundColor = fogColor;
             }
 
