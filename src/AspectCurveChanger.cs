@@ -62,8 +62,8 @@ public class AspectCurveChanger : MonoBehaviour
 	{
 		// Width over height, for example 1080/1920 = 0.5625, is fed into the curve and the result
 		// becomes the Y position.
-		float currRelation = (float)Screen.width / Screen.height;
-		float result = aspectConfig.Evaluate(currRelation);
+		float aspectRatio = (float)Screen.width / Screen.height;
+		float result = aspectConfig.Evaluate(aspectRatio);
 
 		switch (currentMode)
 		{

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class AutoassingClick : MonoBehaviour
 {
-    private Character ch => Character.Instance;
+    private Character character => Character.Instance;
 
     void Start()
     {
@@ -15,7 +15,7 @@ public class AutoassingClick : MonoBehaviour
 
     void OnTap()
     {
-        if (ch.OnTap())
+        if (character.OnTap())
         {
             GUIManager.Instance.BrandingScreen.Hide();
         }

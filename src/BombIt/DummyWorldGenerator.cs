@@ -54,8 +54,8 @@ namespace BombIt
                 {
                     // Columns are centred on x, but rows grow only forward from the origin. Each
                     // tile spans 10 * worldScale.
-                    var g = Instantiate(Ground, transform.position + new Vector3(i - WorldSize.x / 2f, 0, j) * 10 * worldScale, Quaternion.identity, transform);
-                    g.transform.localScale = Vector3.one * worldScale;
+                    var ground = Instantiate(Ground, transform.position + new Vector3(i - WorldSize.x / 2f, 0, j) * 10 * worldScale, Quaternion.identity, transform);
+                    ground.transform.localScale = Vector3.one * worldScale;
                     // The first row (j == 0) is left clear of obstacles.
                     if (j != 0)
                     {
@@ -63,7 +63,7 @@ namespace BombIt
                         {
                             // Integer Range(-5, 5) yields -5 through 4, so the offsets lean
                             // towards the negative side of the tile.
-                            Instantiate(Obstacle, new Vector3(Random.Range(-5, 5), 0.5f, Random.Range(-5, 5)) * worldScale + g.transform.position, Quaternion.identity, g.transform);
+                            Instantiate(Obstacle, new Vector3(Random.Range(-5, 5), 0.5f, Random.Range(-5, 5)) * worldScale + ground.transform.position, Quaternion.identity, ground.transform);
                         }
                     }
                 }

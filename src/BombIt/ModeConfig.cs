@@ -20,14 +20,14 @@ namespace BombIt
         /// Changes this asset in place toward n and returns itself, so a shared asset keeps the
         /// blended values.
         /// </summary>
-        internal ModeConfig Lerp(ModeConfig n, float v)
+        internal ModeConfig Lerp(ModeConfig target, float t)
         {
-            positionOffset = Vector3.Lerp(positionOffset, n.positionOffset, v);
-            euler = Vector3.Lerp(euler, n.euler, v);
-            dumper = Mathf.Lerp(dumper, n.dumper, v);
-            rotDumper = Mathf.Lerp(rotDumper, n.rotDumper, v);
-            fov = Mathf.Lerp(fov, n.fov, v);
-            fovDumper = Mathf.Lerp(fovDumper, n.fovDumper, v);
+            positionOffset = Vector3.Lerp(positionOffset, target.positionOffset, t);
+            euler = Vector3.Lerp(euler, target.euler, t);
+            dumper = Mathf.Lerp(dumper, target.dumper, t);
+            rotDumper = Mathf.Lerp(rotDumper, target.rotDumper, t);
+            fov = Mathf.Lerp(fov, target.fov, t);
+            fovDumper = Mathf.Lerp(fovDumper, target.fovDumper, t);
             return this;
         }
 

@@ -27,7 +27,7 @@ namespace BombIt
         private List<MeshRenderer> _renderers = new List<MeshRenderer>();
         private Coroutine _explosionCoroutine;
 
-        private RagdollController rc
+        private RagdollController ragdollController
         {
             get
             {
@@ -90,16 +90,16 @@ namespace BombIt
             // Keeps only the sideways x part of the direction away from the bomb.
             dir.y = dir.z = 0;
 
-            Vector3 maxVelocity = rc.MaxVelocity;
+            Vector3 maxVelocity = ragdollController.MaxVelocity;
             // A falling peak velocity is mirrored upward so the bounce never carries the downward
             // motion along.
             if(maxVelocity.y < 0)
             {
-                rc.SetVelocity(new Vector3(rc.MaxVelocity.x, -rc.MaxVelocity.y, rc.MaxVelocity.z) * GameConstants.BombVelocityMultiplier * BombLevelAdjust + GameConstants.BombVelocityPower * BombLevelAdjust * (Vector3.up + Vector3.forward + dir));
+                ragdollController.SetVelocity(new Vector3(ragdollController.MaxVelocity.x, -ragdollController.MaxVelocity.y, ragdollController.MaxVelocity.z) * GameConstants.BombVelocityMultiplier * BombLevelAdjust + GameConstants.BombVelocityPower * BombLevelAdjust * (Vector3.up + Vector3.forward + dir));
             }
             else
             {
-                rc.SetVelocity(rc.MaxVelocity * GameConstants.BombVelocityMultiplier * BombLevelAdjust + GameConstants.BombVelocityPower * BombLevelAdjust * (Vector3.up + Vector3.forward + dir));
+                ragdollController.SetVelocity(ragdollController.MaxVelocity * GameConstants.BombVelocityMultiplier * BombLevelAdjust + GameConstants.BombVelocityPower * BombLevelAdjust * (Vector3.up + Vector3.forward + dir));
             }
 
             adjusted = true;
