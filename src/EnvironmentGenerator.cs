@@ -98,8 +98,7 @@ public class EnvironmentGenerator : MonoBehaviour
 
     private string GetTileName(int worldNum, int tileNum)
     {
-        string currentTileName = $"W{worldNum:D2}T{tileNum:D2}";
-        return currentTileName;
+        return $"W{worldNum:D2}T{tileNum:D2}";
     }
 
     protected void CalcNextWorld()
@@ -124,8 +123,8 @@ public class EnvironmentGenerator : MonoBehaviour
 
             // Redraws while the picked world still has an active tile, because its pooled
             // instances are still on the track; when every world has one, the pick stands.
-            var anyFree = Enumerable.Range(0, worldCount).Any(i => !IsWorldAvailable(i));
-            while (anyFree && IsWorldAvailable(_currentWorldIdx))
+            var anyFree = Enumerable.Range(0, worldCount).Any(i => !IsWorldInUse(i));
+            while (anyFree && IsWorldInUse(_currentWorldIdx))
             {
                 _currentWorldIdx = UnityEngine.Random.Range(0, worldCount);
             }
@@ -138,15 +137,15 @@ public class EnvironmentGenerator : MonoBehaviour
     /// True while any tile of the world is active in the hierarchy. Missing tiles are logged and
     /// skipped.
     /// </summary>
-    private bool IsWorldAvailable(int currentWorldIdx)
+    private bool IsWorldInUse(int worldIdx)
     {
-        var world = _config.Worlds[currentWorldIdx];
-        for (int i = currentWorldIdx==0? 0: 1; i <= (currentWorldIdx==0 ? world.TilesCount-1 :world.TilesCount); i++)
+        var world = _config.Worlds[worldIdx];
+        for (int i = worldIdx==0? 0: 1; i <= (worldIdx==0 ? world.TilesCount-1 :world.TilesCount); i++)
         {
-            var b = loaded.Find(f => f.Name == GetTileName(currentWorldIdx + 1, i));
+            var b = loaded.Find(f => f.Name == GetTileName(worldIdx + 1, i));
             if (b == null)
             {
-                Debug.LogError(GetTileName(currentWorldIdx + 1, i) + " is null");
+                Debug.LogError(GetTileName(worldIdx + 1, i) + " is null");
                 continue;
 
             }
@@ -272,10 +271,10 @@ public class EnvironmentGenerator : MonoBehaviour
             return null;
         }
 
-        var g = _nextGeneratedBlock.gameObject.transform;
+        var blockTr = _nextGeneratedBlock.gameObject.transform;
 
-        g.gameObject.SetActive(true);
-        var block = g.GetComponent<WorldTileBlock>();
+        blockTr.gameObject.SetActive(true);
+        var block = blockTr.GetComponent<WorldTileBlock>();
 
         // The pivot goes at the current end plus pivot-to-start, and the end moves on by both
         // distances. With end 0, start 10 and end offset 30, the pivot lands at z 10 and the new
@@ -284,9 +283,9 @@ public class EnvironmentGenerator : MonoBehaviour
                                                 _spawnEndZ + block.GetDistanceFromPivotToStart);
         _spawnEndZ += block.GetDistanceFromPivotToStart + block.GetDistanceFromPivotToEnd;
 
-        g.position = _currentSpawnPos;
+        blockTr.position = _currentSpawnPos;
 
-        return g.GetComponent<WorldTileBlock>();
+        return blockTr.GetComponent<WorldTileBlock>();
     }
 
     protected bool GenerationAllowed()
@@ -314,9 +313,8 @@ public class EnvironmentGenerator : MonoBehaviour
 
     protected bool RemovalRequired(WorldTileBlock block)
     {
-        var v = block.transform.position;
         // With the player at z 500 and _distancePast 200, tiles ending before z 300 are hidden.
-        return (v.z + block.GetDistanceFromPivotToEnd) < (_playerTr.position.z - _distancePast);
+        return (block.transform.position.z + block.GetDistanceFromPivotToEnd) < (_playerTr.position.z - _distancePast);
     }
 
     protected bool Remove(WorldTileBlock block)

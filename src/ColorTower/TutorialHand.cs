@@ -179,10 +179,9 @@ namespace ColorTower
                     }
                     else
                     {
-                        float duration = _scaleLoopIterationDuration_tap;
                         _seq
                             .Join(_handParentTr.transform
-                                .DOScale(_handNormalScale + (!(_evenInteration = !_evenInteration) ? Vector3.zero : _handNormalScale * _scaleLoopPunchPower), duration)
+                                .DOScale(_handNormalScale + (!(_evenInteration = !_evenInteration) ? Vector3.zero : _handNormalScale * _scaleLoopPunchPower), _scaleLoopIterationDuration_tap)
                                 .SetEase(_scalePunchEase_tap));
                     }
 
@@ -211,9 +210,7 @@ namespace ColorTower
                     _seq.Join(_handImg.DOFade(1f, _fadeInDuration_swipe));
                     // Read after the anchor reset above, so each swipe starts from the same point.
                     var localPosition = _handParentTr.transform.localPosition;
-                    float value;
-                    value = localPosition.x - _distance_swipe;
-                    _seq.Append(_handParentTr.transform.DOLocalMoveX(value, _moveDuration_swipe).SetEase(_moveEase_swipe));
+                    _seq.Append(_handParentTr.transform.DOLocalMoveX(localPosition.x - _distance_swipe, _moveDuration_swipe).SetEase(_moveEase_swipe));
                     Vector3 stripeScale = _stripeImg.transform.localScale;
                     stripeScale.x = 0f;
                     _stripeImg.transform.localScale = stripeScale;

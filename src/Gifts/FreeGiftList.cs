@@ -39,12 +39,12 @@ namespace Gifts
         {
             // A draw in [0, _sum]; the first key at or above it wins. Example: 0.4 falls past 0.15
             // and picks the gift keyed 0.65.
-            float k = Random.Range(0, _sum);
+            float roll = Random.Range(0, _sum);
             _gifts.Reset();
 
             while (_gifts.MoveNext())
             {
-                if (k <= _gifts.Current.Key)
+                if (roll <= _gifts.Current.Key)
                 {
                     return _gifts.Current.Value;
                 }

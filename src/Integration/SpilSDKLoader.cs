@@ -24,7 +24,7 @@ namespace Integration
             DontDestroyOnLoad(gameObject);
             _instance = this;
             // Parented to this persistent object so the SDK object survives scene loads too.
-            GameObject go = Instantiate(_spilSDKPrefab, transform);
+            Instantiate(_spilSDKPrefab, transform);
         }
     }
 }
