@@ -26,8 +26,7 @@ public class Pointer : MonoBehaviour
         // Past the maximum the pointer stays where it was, but the meters text still updates.
         if (percentage <= 1f)
         {
-            var pos = new Vector2(width * percentage, _rt.anchoredPosition.y);
-            _rt.anchoredPosition = pos;
+            _rt.anchoredPosition = new Vector2(width * percentage, _rt.anchoredPosition.y);
         }
 
         textObject.text = string.Format(RuntimeSettings.Settings.UISettings.MetersPattern, ((int) value).ToString());

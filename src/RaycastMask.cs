@@ -22,7 +22,7 @@ public class RaycastMask : MonoBehaviour, ICanvasRaycastFilter
         RectTransform rt = (RectTransform)transform;
 
         Vector2 localPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, screenPosition, eventCamera, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, screenPosition, eventCamera, out localPos);
 
         // Moves the local point from pivot-relative to bottom-left origin. With pivot 0.5 and
         // width 200, local x of -100 gives 0.

@@ -247,11 +247,11 @@ namespace Tutorial
 	public class WaitForRedZone : WaitFor
 	{
 		private bool _value;
-		private System.IDisposable _d;
+		private System.IDisposable _subscription;
 
 		public WaitForRedZone()
 		{
-			_d = Character.InRedZone.Subscribe(OnInRedZone);
+			_subscription = Character.InRedZone.Subscribe(OnInRedZone);
 		}
 
 		protected override bool EndConditionsAreMet()
@@ -262,7 +262,7 @@ namespace Tutorial
 		private void OnInRedZone(Unit x)
 		{
 			_value = true;
-			_d.Dispose();
+			_subscription.Dispose();
 		}
 	}
 
@@ -407,11 +407,11 @@ namespace Tutorial
 	public class WaitForUpgrade : WaitFor
 	{
 		private bool _value;
-		private System.IDisposable _d;
+		private System.IDisposable _subscription;
 
 		public WaitForUpgrade()
 		{
-			_d = PlayerControl.PlayerProfile.AbilityDataChanged.Subscribe(OnAbilityDataChanged);
+			_subscription = PlayerControl.PlayerProfile.AbilityDataChanged.Subscribe(OnAbilityDataChanged);
 		}
 
 		protected override bool EndConditionsAreMet()
@@ -422,7 +422,7 @@ namespace Tutorial
 		private void OnAbilityDataChanged(PlayerControl.UnlockedAbilityData data)
 		{
 			_value = true;
-			_d.Dispose();
+			_subscription.Dispose();
 		}
 	}
 

@@ -132,9 +132,7 @@ namespace UI
             // The fraction is (value − min) / (max − min); Unity clamps fillAmount to 0..1, so
             // distances beyond the maximum show a full bar.
             float range = _maxValue - _minValue;
-            var percentage = (value - _minValue) / range;
-
-            image.fillAmount = percentage;
+            image.fillAmount = (value - _minValue) / range;
         }
 
         public void ShowBestValuePointer()
