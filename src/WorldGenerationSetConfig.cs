@@ -7,14 +7,14 @@ public class WorldGenerationSetConfig : ScriptableObject
 {
     public List<WorldPars> Worlds = new List<WorldPars>();
 
-    internal void AddBlock(WorldTileBlock go)
+    internal void AddBlock(WorldTileBlock block)
     {
-        var worldParams = Worlds.Find(f => f.WorldName == go.WorldName);
+        var worldParams = Worlds.Find(f => f.WorldName == block.WorldName);
 
         if (worldParams == null)
         {
             // A new entry starts with TilesCount 1, for this block.
-            Worlds.Add(new WorldPars(go));
+            Worlds.Add(new WorldPars(block));
         }
         else
         {
@@ -29,9 +29,9 @@ public class WorldPars
     [Header("Predefined tiles")]
     public int TilesCount;
     
-    public WorldPars(WorldTileBlock go)
+    public WorldPars(WorldTileBlock block)
     {
-        WorldName = go.WorldName;
+        WorldName = block.WorldName;
         TilesCount++;
     }
 }

@@ -97,9 +97,9 @@ namespace UI
             }
         }
 
-        private void UpdateAdsButtonState(bool result)
+        private void UpdateAdsButtonState(bool isVideoAvailable)
         {
-            if (result)
+            if (isVideoAvailable)
             {
                 _purchaseBtn.Enable();
             }

@@ -126,8 +126,7 @@ namespace Utility
         }
         
         public static string GenerateUniqueId() {
-            Guid guid = Guid.NewGuid();
-            return guid.ToString();
+            return Guid.NewGuid().ToString();
         }
     }
 

@@ -175,14 +175,14 @@ namespace UI.Skins
         /// </summary>
         private Sequence NotEnoughHardCurrencyAnimation()
         {
-            var rTUserTut = _hardCurrencyRoot.GetComponent<RectTransform>();
+            var priceBadgeRT = _hardCurrencyRoot.GetComponent<RectTransform>();
             var defaultValue = new Vector3(_notEnoughMoneyAnimationSettings.DefaultValue, _notEnoughMoneyAnimationSettings.DefaultValue, _notEnoughMoneyAnimationSettings.DefaultValue);
             var targetvalue = new Vector3(_notEnoughMoneyAnimationSettings.TargetValue, _notEnoughMoneyAnimationSettings.TargetValue, _notEnoughMoneyAnimationSettings.TargetValue);
             var fDuration = _notEnoughMoneyAnimationSettings.Duration;
 
             var s = DOTween.Sequence();
-            s.Append(rTUserTut.DOScale(targetvalue, fDuration));
-            s.Append(rTUserTut.DOScale(defaultValue, fDuration));
+            s.Append(priceBadgeRT.DOScale(targetvalue, fDuration));
+            s.Append(priceBadgeRT.DOScale(defaultValue, fDuration));
             return s;
         }
 

@@ -218,10 +218,10 @@ namespace UI.Skins
                     continue;
                 }
 
-                var go = _skinItemPrefab.Pool<SkinItem>();
-                go.ParentTo(_content);
-                go.Initialize(skin, this);
-                _skinItems.Add(go);
+                var skinItem = _skinItemPrefab.Pool<SkinItem>();
+                skinItem.ParentTo(_content);
+                skinItem.Initialize(skin, this);
+                _skinItems.Add(skinItem);
             }
         }
 
