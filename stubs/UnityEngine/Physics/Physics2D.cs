@@ -44,8 +44,7 @@ namespace UnityEngine
                     continue;
                 }
                 var body = c.attachedRigidbody;
-                var shape = new Physics.Shape(c, body);
-                (body != null && IsDynamic(body) ? moving : solid).Add(shape);
+                (body != null && IsDynamic(body) ? moving : solid).Add(new Physics.Shape(c, body));
             }
             for (int i = 0; i < moving.Count; i++)
             {
