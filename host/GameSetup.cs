@@ -179,8 +179,7 @@ namespace Host
 
         private static void BuildEnvironment()
         {
-            var environment = Obj("EnvironmentGenerator");
-            environment.Add<EnvironmentGenerator>().Set("egConfig", Load<WorldGenerationSetConfig>("Environment/WorldConfig"));
+            Obj("EnvironmentGenerator").Add<EnvironmentGenerator>().Set("egConfig", Load<WorldGenerationSetConfig>("Environment/WorldConfig"));
 
             // The other two generators stand far to the sides of the run's track. Nothing in the
             // game starts the sequential one, so once the scene is awake the host does, as its
