@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>Issue 11: pause on focus loss, sign-in and achievements, profile persistence, the tutorial.</summary>
+    /// <summary>Pause on focus loss, sign-in and achievements, profile persistence, the tutorial.</summary>
     public class ProfileTests : GameTest
     {
         private static bool SignedIn => NPBinding.GameServices.LocalUser.IsAuthenticated;

@@ -17,7 +17,7 @@ using Text = UnityEngine.UI.Text;
 
 namespace Tests
 {
-    /// <summary>The run: launch, bombs, bonuses, landing, reward, next run and the world (issue 6).</summary>
+    /// <summary>The run: launch, bombs, bonuses, landing, reward, next run and the world.</summary>
     public class RunTests : GameTest
     {
         private static Character Hero => Character.Instance;
@@ -390,8 +390,7 @@ namespace Tests
         public void The_sequential_and_dummy_generators_lay_their_blocks()
         {
             StartPlaying();
-            var dummy = GameObject.Find("DummyWorldGenerator").transform;
-            var grounds = dummy.Cast<Transform>().ToList();
+            var grounds = GameObject.Find("DummyWorldGenerator").transform.Cast<Transform>().ToList();
             Assert.Equal(6, grounds.Count);
             Assert.Contains(grounds, g => g.position == new Vector3(-3100, 0, 200));
             Assert.Equal(4, grounds.Sum(g => g.GetComponentsInChildren<Obstacle>().Length));

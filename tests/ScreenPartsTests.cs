@@ -134,8 +134,7 @@ namespace Tests
             hand = swipe.transform.Find("Hand");
             var start = hand.localPosition.x;
             var stripe = hand.Find("Stripe");
-            var xs = Sample(2f, () => hand.localPosition.x);
-            Assert.Equal(start - 10f, xs.Min(), 2);
+            Assert.Equal(start - 10f, Sample(2f, () => hand.localPosition.x).Min(), 2);
             Assert.True(Sample(1.9f, () => stripe.localScale.x).Max() > 0.5f);
             Assert.Equal(start, Sample(0.2f, () => hand.localPosition.x).Max(), 2);
 
