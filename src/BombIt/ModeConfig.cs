@@ -17,7 +17,7 @@ namespace BombIt
         public float fovDumper = 5;
 
         /// <summary>
-        /// Changes this asset in place toward n and returns itself, so a shared asset keeps the
+        /// Changes this asset in place toward target and returns itself, so a shared asset keeps the
         /// blended values.
         /// </summary>
         internal ModeConfig Lerp(ModeConfig target, float t)
